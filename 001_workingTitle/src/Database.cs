@@ -245,6 +245,15 @@ namespace workingTitle
                                     }
 								break;
 							case LogicCode.Or:
+								intersect.AddRange(lastSearch);
+								foreach (Record rec in results)
+								{
+									if (lastSearch.BinarySearch(rec, rc) < 0)
+									{
+										intersect.Add(rec);
+									}
+								}
+								intersect.Sort(rc);
 								break;
 						}
 						bIntersect = false;

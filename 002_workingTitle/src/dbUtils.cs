@@ -15,7 +15,7 @@ namespace workingTitle
             SqlCommand comm = new SqlCommand(sql, conn);
             string msg;
             SqlDataReader r = null;
-            comm.CommandType = CommandType.Text;
+            comm.CommandType = System.Data.CommandType.Text;
             try
             {
                 conn.Open();
@@ -62,7 +62,7 @@ namespace workingTitle
             SqlCommand comm = new SqlCommand(spName, conn);
             string msg;
             SqlDataReader r = null;
-            comm.CommandType = CommandType.StoredProcedure;
+            comm.CommandType = System.Data.CommandType.StoredProcedure;
 
             if (parameters != null)
             {
@@ -89,7 +89,7 @@ namespace workingTitle
             SqlConnection conn = new SqlConnection(connString);
             SqlCommand comm = new SqlCommand(spName, conn);
 
-            comm.CommandType = CommandType.StoredProcedure;
+            comm.CommandType = System.Data.CommandType.StoredProcedure;
 
             if (parameters != null)
             {

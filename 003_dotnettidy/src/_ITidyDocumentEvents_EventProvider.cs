@@ -103,7 +103,6 @@ namespace dotnettidy
         #region IDisposable Members
         public void Dispose()
         {
-            this.Finalize();
             System.GC.SuppressFinalize(this);
         }
         #endregion

@@ -3,11 +3,6 @@ using System.Xml;
 
 namespace workingTitle
 {
-	enum CommandType
-	{
-		getNodeHtml = 0,
-	}
-
 	public class ScriptEngine
 	{
 		private Hashtable m_dataRoot = null;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-using Utils;
 using System.Net;
 
 
@@ -101,7 +100,7 @@ namespace workingTitle
 		public void AddItem(Item item)
 		{
 			// Create a new memory block for the array (existing size + 1)
-			items = (Item[])Utils.Utils.ReDimension(items, items.Length + 1);
+			items = (Item[])Utils.ReDimension(items, items.Length + 1);
 
 			// Insert the new information. Our redim operation added an element so the .length
 			// will actually point to the element after the last valid item element
@@ -424,7 +423,7 @@ namespace workingTitle
 					}
 				}
 
-				string TidyXMLString = Utils.Utils.TidyXMLString2String(contentFromUrl);
+				string TidyXMLString = Utils.TidyXMLString2String(contentFromUrl);
 				if (TidyXMLString != null)
 				{
 					StringReader sr2String = new StringReader(TidyXMLString);

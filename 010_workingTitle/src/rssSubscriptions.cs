@@ -84,7 +84,7 @@ namespace workingTitle
 				q.OperationType = OpType.Select;
 				q.AddExpression("subId",OpCode.Equals, m_id);
 				q.sortBy  = "pubDate";
-				q.sortOrder = SortOrder.Ascending;
+				q.sortOrder = SortOrder.Descending;
 				ArrayList list = q.Run();
 
 				foreach(Record rec in list)

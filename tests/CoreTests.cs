@@ -1,0 +1,152 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Xml;
+using workingTitle;
+using Xunit;
+using Record = workingTitle.Record;
+
+namespace Tests
+{
+	public class DatabaseTests
+	{
+		Table TwoItems()
+		{
+			Table items = Helpers.NewDatabase().GetTable("Items");
+			Helpers.Insert(items, "id", 1, "subId", 1, "title", "t1", "link", "l1");
+			Helpers.Insert(items, "id", 2, "subId", 1, "title", "t2", "link", "l2");
+			return items;
+		}
+
+		ArrayList Run(Table t, string l1, object r1, LogicCode? op = null, string l2 = null, object r2 = null)
+		{
+			Query q = new Query(t);
+			q.AddExpression(l1, OpCode.Equals, r1);
+			if (op != null)
+			{
+				q.AddLogicOperator(op.Value);
+				q.AddExpression(l2, OpCode.Equals, r2);
+			}
+			return q.Run();
+		}
+
+		[Fact]
+		public void SaveAndLoadKeepTablesRecordsAndIdentity()
+		{
+			Database db = Helpers.NewDatabase();
+			Table subs = db.GetTable("Subscriptions");
+			Helpers.Insert(subs, "id", subs.GetIdentity(), "title", "feed", "credentials", false);
+			string dir = Helpers.TempDir() + "/";
+			db.Save(dir + "database.bin");
+			db.SaveXML(dir + "database.xml");
+			db.SaveRecords(dir);
+
+			Database loaded = Database.Load(dir + "database.bin");
+			Assert.True(loaded.LoadRecords(dir));
+			Record rec = (Record)loaded.GetTable("Subscriptions").GetRecords()[0];
+			Assert.Equal("feed", rec.Values["title"]);
+			Assert.Equal(2, loaded.GetTable("Subscriptions").GetIdentity());
+			Assert.Equal(4, Database.LoadXML(dir + "database.xml").Tables.Count);
+		}
+
+		[Fact]
+		public void LoadRecordsTellsAFirstRunByTheMissingSubscriptions()
+		{
+			Assert.False(Helpers.NewDatabase().LoadRecords(Helpers.TempDir() + "/"));
+		}
+
+		[Fact]
+		public void AndKeepsWhatBothSidesMatch()
+		{
+			Table items = TwoItems();
+			Assert.Single(Run(items, "title", "t1", LogicCode.And, "link", "l1"));
+			Assert.Empty(Run(items, "title", "t1", LogicCode.And, "link", "l2"));
+		}
+
+		[Fact]
+		public void OrGivesTheRecordsOfEitherSideOnce()
+		{
+			Table items = TwoItems();
+			Assert.Equal(2, Run(items, "title", "t1", LogicCode.Or, "link", "l2").Count);
+			Assert.Single(Run(items, "title", "t1", LogicCode.Or, "link", "l1"));
+			Assert.Empty(Run(items, "title", "none", LogicCode.Or, "link", "none"));
+		}
+
+		[Fact]
+		public void DeleteQueryRemovesTheMatchedRecords()
+		{
+			Table items = TwoItems();
+			Query q = new Query(items);
+			q.AddExpression("title", OpCode.Equals, "t1");
+			q.OperationType = OpType.Delete;
+			Assert.Null(q.Run());
+			Assert.Single(items.GetRecords());
+			Assert.Empty(Run(items, "title", "t1"));
+		}
+
+		[Fact]
+		public void SelectSortsByTheColumnInEitherOrder()
+		{
+			Table items = Helpers.NewDatabase().GetTable("Items");
+			foreach (int day in new[] { 2, 3, 1 })
+				Helpers.Insert(items, "id", day, "subId", 1, "pubDate", new DateTime(2024, 1, day));
+			Query q = new Query(items);
+			q.sortBy = "pubDate";
+			q.sortOrder = SortOrder.Descending;
+			ArrayList list = q.Run();
+			Assert.Equal(new object[] { 3, 2, 1 }, new[] { ((Record)list[0]).Values["id"], ((Record)list[1]).Values["id"], ((Record)list[2]).Values["id"] });
+		}
+
+		[Fact]
+		public void PurgeKeepsTheNewestItems()
+		{
+			Table items = Helpers.NewDatabase().GetTable("Items");
+			for (int day = 1; day <= 10; day++)
+				Helpers.Insert(items, "id", day, "subId", 7, "pubDate", new DateTime(2024, 1, day), "read", false);
+			rssSubscription sub = new rssSubscription();
+			sub.m_id = 7;
+			sub.iItemCount = 2;
+			sub.Purge();
+			ArrayList days = new ArrayList();
+			foreach (Record r in items.GetRecords())
+				days.Add(((DateTime)r.Values["pubDate"]).Day);
+			days.Sort();
+			Assert.Equal(new ArrayList { 4, 5, 6, 7, 8, 9, 10 }, days);
+		}
+	}
+
+	public class UtilsTests
+	{
+		[Fact]
+		public void TidyRepairsXmlThatIsNotWellFormed()
+		{
+			string broken = "<rss version=\"2.0\"><channel><title>News</title><item><title>One</item></channel></rss>";
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(Utils.TidyXMLString2String(broken));
+			Assert.Equal("News", doc.SelectSingleNode("/rss/channel/title").InnerText);
+			Assert.NotNull(doc.SelectSingleNode("/rss/channel/item/title"));
+
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, broken);
+			doc.LoadXml(Utils.TidyXMLFile2String(file));
+			Assert.Equal("2.0", doc.DocumentElement.GetAttribute("version"));
+		}
+
+		[Fact]
+		public void DiffTextFilesCountsTheChangedLines()
+		{
+			Assert.Equal("1", Utils.DiffTextFiles("a\nb\nc", "a\nx\nc"));
+			Assert.Equal("0", Utils.DiffTextFiles("a\nb", "a\nb"));
+		}
+
+		[Fact]
+		public void TextHelpers()
+		{
+			Assert.Equal("Hello world", Utils.HTML2Text("<p>Hello&nbsp;world</p>"));
+			Assert.Equal("Hello&nbsp;world", Utils.StripHTML("<p>Hello&nbsp;world</p>"));
+			Assert.Null(Utils.StripHTML("<br>"));
+			string[] grown = (string[])Utils.ReDimension(new[] { "a" }, 2);
+			Assert.Equal(new[] { "a", null }, grown);
+		}
+	}
+}
