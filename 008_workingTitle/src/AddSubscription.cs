@@ -19,6 +19,8 @@ namespace workingTitle
 		}
 	}
 
+	public delegate void SubscribeEventHandler(object sender, SubscribeEventArgs e);
+
 	/// <summary>
 	/// Summary description for AddSubscription.
 	/// </summary>

@@ -43,6 +43,10 @@ namespace workingTitle
 		}
 	}
 
+	public delegate void ProcessedEventHandler(object sender, ProcessedEventArgs e);
+
+	public delegate void FinishedAggEventHandler(object sender, FinishedAggEventArgs e);
+
 	/// <summary>
 	/// Downloads subscribed feeds and stores their items.
 	/// </summary>
@@ -156,7 +160,7 @@ namespace workingTitle
 				table = dbUtils.Database.GetTable("Subscriptions");
 				query = new Query(table);
 				query.OperationType = OpType.Select;
-				query.AddExpression("id",OpCode.Equal,sub.m_id);
+				query.AddExpression("id",OpCode.Equals,sub.m_id);
 				results = query.Run();
 				if (results != null && results.Count > 0)
 				{
@@ -176,7 +180,7 @@ namespace workingTitle
 			table = dbUtils.Database.GetTable("Subscriptions");
 			query = new Query(table);
 			query.OperationType = OpType.Select;
-			query.AddExpression("id",OpCode.Equal,sub.m_id);
+			query.AddExpression("id",OpCode.Equals,sub.m_id);
 			results = query.Run();
 			if (results != null && results.Count > 0)
 			{
@@ -250,7 +254,7 @@ namespace workingTitle
 				if (item.guid!=null)
 				{
 					query.OperationType = OpType.Select;
-					query.AddExpression("guid",OpCode.Equal,item.guid);
+					query.AddExpression("guid",OpCode.Equals,item.guid);
 					results = query.Run();
 					if (results.Count == 0)
 					{
@@ -262,11 +266,11 @@ namespace workingTitle
 				{
 					// Without a guid, a match on title OR link OR description in any subscription
 					// counts as a duplicate.
-					query.AddExpression("title",OpCode.Equal,item.title);
-					query.AddLogicOperator(LogicCode.OR);
-					query.AddExpression("link",OpCode.Equal,item.link);
-					query.AddLogicOperator(LogicCode.OR);
-					query.AddExpression("description",OpCode.Equal,item.description);
+					query.AddExpression("title",OpCode.Equals,item.title);
+					query.AddLogicOperator(LogicCode.Or);
+					query.AddExpression("link",OpCode.Equals,item.link);
+					query.AddLogicOperator(LogicCode.Or);
+					query.AddExpression("description",OpCode.Equals,item.description);
 					results = query.Run();
 					if (results.Count == 0) {
 						newItemCount++; 

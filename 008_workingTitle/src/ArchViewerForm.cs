@@ -25,11 +25,11 @@ namespace workingTitle
 
     #endregion
 
-    #region   - class ColumnSorter  - 
+    #region   - class ListViewColumnSorter  - 
     /// <summary>
     /// This class is an implementation of the 'IComparer' interface.
     /// </summary>
-    public class ColumnSorter : System.Collections.IComparer
+    public class ListViewColumnSorter : System.Collections.IComparer
     {
         // Specifies the column to be sorted 
         public int CurrentColumn = 0;

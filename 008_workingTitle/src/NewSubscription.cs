@@ -6,7 +6,6 @@ using Crownwood.Magic.Controls;
 using System.Xml;
 using System.Text;
 using System.Web;
-using RSSFile;
 using mshtml;
 
 namespace workingTitle
@@ -42,7 +41,7 @@ namespace workingTitle
 		private System.Windows.Forms.Button btnSearch;
 		private System.Windows.Forms.Button btnSearchFeedster;
 		private System.Windows.Forms.Label txtStatus;
-		public RSSFile.RSSFile rssFile;
+		public RSSFile rssFile;
 		private System.Windows.Forms.CheckedListBox lbBlogs;
 		private WebBrowser webBrowser1;
 		private System.Windows.Forms.Label lblFeedback;
@@ -141,7 +140,7 @@ namespace workingTitle
 					txtStatus.Text = "Searching, please wait...";
 					Update();
 					
-					rssFile = new RSSFile.RSSFile();
+					rssFile = new RSSFile();
 					rssFile.AutoDiscovery = true;
 					if(this.cbDetails.Checked)
 					{
@@ -777,7 +776,7 @@ namespace workingTitle
 
 		private void btnSearchFeedster_Click(object sender, System.EventArgs e)
 		{
-			rssFile = new RSSFile.RSSFile();
+			rssFile = new RSSFile();
 			lblFeedback.Text = "Searching, please wait...";
 			Update();
 			string url = HttpUtility.UrlEncode(txtWeblogSearch.Text);

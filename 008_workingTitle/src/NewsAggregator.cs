@@ -36,7 +36,7 @@ namespace workingTitle
 			}
 			static Images()
 			{
-				Bitmap bmp = new System.Drawing.Bitmap(app_path + "\\Example16.tif");
+				Bitmap bmp = new System.Drawing.Bitmap(app_path + "/Example16.tif");
 				int count = bmp.Width / bmp.Height;
 				images = new System.Drawing.Image[count];
 				Rectangle area = new Rectangle(0, 0, bmp.Height, bmp.Height);
@@ -231,7 +231,7 @@ namespace workingTitle
 		private System.ComponentModel.IContainer components;
 
 		#endregion
-		private ColumnSorter columnSorter;
+		private ListViewColumnSorter columnSorter;
 		
 		private System.Windows.Forms.MenuItem menuItem8;
 		private rssSubscription currentSub;
@@ -416,7 +416,7 @@ namespace workingTitle
 
 			m_agg.FinishedAgg += new FinishedAggEventHandler(m_agg_FinishedAgg);
             m_treeView.Populate2(null);
-			columnSorter = new ColumnSorter();
+			columnSorter = new ListViewColumnSorter();
 			columnSorter.CurrentColumn = 1;
 			SetupListView();
 
@@ -875,7 +875,7 @@ namespace workingTitle
 			if (context_div != null)
 			{
 				Query query = new Query((Table) _database.Tables["Items"]);
-				query.AddExpression("id", OpCode.Eq, Int32.Parse(context_div.id));
+				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
 
@@ -1805,7 +1805,7 @@ namespace workingTitle
 					}
 
 					Query query = new Query((Table) _database.Tables["Items"]);
-					query.AddExpression("id", OpCode.Eq, Int32.Parse(div.id));
+					query.AddExpression("id", OpCode.Equals, Int32.Parse(div.id));
 					ArrayList records = query.Run();
 					Record r = (Record) records[0];
 					if (!(bool) r.Values["read"])
@@ -2110,7 +2110,7 @@ namespace workingTitle
 			if (div != null)
 			{
 				Query query = new Query((Table) _database.Tables["Items"]);
-				query.AddExpression("id", OpCode.Eq, Int32.Parse(context_div.id));
+				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
 				string hasComments = (string) r.Values["comments"];
@@ -2938,7 +2938,7 @@ namespace workingTitle
 			if (context_div != null)
 			{
 				Query query = new Query((Table) _database.Tables["Items"]);
-				query.AddExpression("id", OpCode.Eq, Int32.Parse(context_div.id));
+				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
 				createHtmlTab(System.Web.HttpUtility.HtmlDecode(System.Web.HttpUtility.UrlDecode( (string) r.Values["comments"])));
@@ -2962,7 +2962,7 @@ namespace workingTitle
 			{
 				Table tablename = (Table) _database.Tables["Items"];
 				Query query = new Query(tablename);
-				query.AddExpression("subId", OpCode.Eq, ((ContentTreeNode)node).contentId);
+				query.AddExpression("subId", OpCode.Equals, ((ContentTreeNode)node).contentId);
 				ArrayList records = query.Run();
 				foreach (Record r in records)
 				{
@@ -3130,7 +3130,7 @@ namespace workingTitle
 			if (context_div != null)
 			{
 				Query query = new Query((Table) _database.Tables["Items"]);
-				query.AddExpression("id", OpCode.Eq, Int32.Parse(context_div.id));
+				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
 				StringBuilder b = new StringBuilder();
@@ -3282,7 +3282,7 @@ namespace workingTitle
 			if (context_div != null)
 			{
 				Query query = new Query((Table) _database.Tables["Items"]);
-				query.AddExpression("id", OpCode.Eq, Int32.Parse(context_div.id));
+				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
 				AddSubscription((string)r.Values["title"], (string)r.Values["xmlUrl"], null);
