@@ -73,6 +73,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ASortedSelectLeavesTheTableAsItWas()
+		{
+			Table items = Helpers.NewDatabase().GetTable("Items");
+			foreach (int id in new[] { 1, 2, 3 })
+				Helpers.Insert(items, "id", id, "subId", 1, "pubDate", new DateTime(2024, 1, 4 - id), "read", false);
+			Query sorted = new Query(items);
+			sorted.AddExpression("subId", OpCode.Equals, 1);
+			sorted.sortBy = "pubDate";
+			sorted.Run();
+			Assert.Equal(3, Run(items, "subId", 1, LogicCode.And, "read", false).Count);
+		}
+
+		[Fact]
 		public void DeleteQueryRemovesTheMatchedRecords()
 		{
 			Table items = TwoItems();

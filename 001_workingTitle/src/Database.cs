@@ -273,9 +273,9 @@ namespace workingTitle
 						_table.Delete(results);
 						return null;
 					case OpType.Select:
-						return Sort(results);
+						return Sort(new ArrayList(results));
 					default:
-						return Sort(results);
+						return Sort(new ArrayList(results));
 				}
 			}
 			else

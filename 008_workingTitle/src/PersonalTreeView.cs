@@ -73,6 +73,23 @@ namespace workingTitle
 			return bmp;
 		}
 
+		// the aggregator's worker selects a new feed's node: the selection and what it shows happen on the window's thread
+		public new TreeNode SelectedNode
+		{
+			get { return base.SelectedNode; }
+			set
+			{
+				if (InvokeRequired)
+				{
+					Invoke((MethodInvoker)delegate { base.SelectedNode = value; });
+				}
+				else
+				{
+					base.SelectedNode = value;
+				}
+			}
+		}
+
 		private static Table Table
 		{
 			get { return dbUtils.Database.GetTable("Tree"); }
