@@ -14,6 +14,7 @@ namespace Tests
 	public class AppDriver : IDisposable
 	{
 		static Control ui;
+		static Thread uiThread;
 		public NewsAggregator Form;
 		public static string Dir = AppDomain.CurrentDomain.BaseDirectory;
 
@@ -29,13 +30,14 @@ namespace Tests
 			});
 			t.SetApartmentState(ApartmentState.STA);
 			t.IsBackground = true;
+			uiThread = t;
 			t.Start();
 			ready.WaitOne();
 		}
 
 		public static T OnUI<T>(Func<T> f)
 		{
-			if (ui == null || !ui.IsHandleCreated)
+			if (ui == null || !ui.IsHandleCreated || !uiThread.IsAlive)
 			{
 				StartUIThread();
 			}
@@ -82,6 +84,12 @@ namespace Tests
 			});
 			app.Idle();
 			return app;
+		}
+
+		// Waits for the program to quit: the UI thread's loop ends (the next OnUI starts a new one).
+		public static bool Quit()
+		{
+			return uiThread.Join(20000);
 		}
 
 		public T Field<T>(string name)
@@ -216,13 +224,13 @@ namespace Tests
 		}
 
 		// Clicks the content pane on the first line of an element (left button) or presses a key there.
-		public void Click(string elementId, MouseButtons button = MouseButtons.Left)
+		public void Click(string elementId, MouseButtons button = MouseButtons.Left, int x = 30)
 		{
 			OnUI(() =>
 			{
 				mshtml.IHTMLElement el = ((mshtml.IHTMLDocument3)Document).getElementById(elementId);
 				((mshtml.IHTMLWindow2)Document.frames).scrollTo(0, 0);
-				MouseEventArgs e = new MouseEventArgs(button, 1, 30, el.offsetTop + 4, 0);
+				MouseEventArgs e = new MouseEventArgs(button, 1, x, el.offsetTop + 4, 0);
 				Invoke(Content.axWebBrowser1, "OnMouseDown", e);
 				Invoke(Content.axWebBrowser1, "OnMouseUp", e);
 			});
@@ -231,6 +239,20 @@ namespace Tests
 		public void Key(Keys key)
 		{
 			OnUI(() => Invoke(Content.axWebBrowser1, "OnKeyDown", new KeyEventArgs(key)));
+		}
+
+		// Presses a key on the window: key down reaches the menu shortcuts, key up the window (KeyPreview) unless a dialog took it.
+		public void Press(Keys key, bool up = true)
+		{
+			Post(() =>
+			{
+				Message m = Message.Create(Form.Handle, 0x100, (IntPtr)(key & Keys.KeyCode), IntPtr.Zero);
+				Invoke(Form, "ProcessCmdKey", m, key);
+				if (up)
+				{
+					Invoke(Form, "OnKeyUp", new KeyEventArgs(key));
+				}
+			});
 		}
 
 		public static void Invoke(object target, string method, params object[] args)

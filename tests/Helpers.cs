@@ -71,6 +71,7 @@ namespace Tests
 		public string Root;
 		public System.Collections.Generic.Dictionary<string, string> Pages = new System.Collections.Generic.Dictionary<string, string>();
 		public string Protected;
+		public System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
 
 		public FeedServer()
 		{
@@ -87,6 +88,7 @@ namespace Tests
 				HttpListenerContext c;
 				try { c = listener.GetContext(); } catch { return; }
 				string path = c.Request.Url.AbsolutePath;
+				lock (Requests) Requests.Add(path);
 				string body;
 				if (path == Protected && c.Request.Headers["Authorization"] != "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("user:pass")))
 				{

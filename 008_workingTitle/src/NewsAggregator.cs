@@ -2902,6 +2902,7 @@ namespace workingTitle
 			Export("mySubs.opml");
 			_database.SaveRecords(app_path + "\\data\\");
 			_dockingManager.SaveConfigToFile(app_path + "\\dock_config.xml");
+			bOSShutdown = true;
 			Application.Exit();
 		}
 
@@ -3285,7 +3286,7 @@ namespace workingTitle
 				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
-				AddSubscription((string)r.Values["title"], (string)r.Values["xmlUrl"], null);
+				AddSubscription((string)r.Values["title"], (string)r.Values["sourceUrl"], null);
 			}
 
 		}

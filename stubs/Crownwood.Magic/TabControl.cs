@@ -49,6 +49,8 @@ namespace Crownwood.Magic.Controls
 			close.Visible = false;
 			close.Click += delegate
 			{
+				// Mono fails to remove the selected last page while a control in it has the focus
+				Focus();
 				if (ClosePressed != null)
 				{
 					ClosePressed(this, EventArgs.Empty);

@@ -102,7 +102,8 @@ namespace mshtml
 			try
 			{
 				Uri u;
-				if (Uri.TryCreate(href, UriKind.Absolute, out u))
+				// Mono takes "/path" for an absolute file name: it is relative to the page's site
+				if (Uri.TryCreate(href, UriKind.Absolute, out u) && !href.StartsWith("/"))
 				{
 					return href;
 				}

@@ -1,0 +1,502 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using workingTitle;
+using Xunit;
+using Record = workingTitle.Record;
+
+namespace Tests
+{
+	// Jobs 1 (later runs), 2, 3, 5, 6 and 17 to 21 through the main form, then the rules of the tree, dedupe and OPML.
+	public class DataTests
+	{
+		static FeedServer Server()
+		{
+			FeedServer s = new FeedServer();
+			s.Pages["/a.xml"] = ProgramTests.Feed("Alpha", "a1", "a2");
+			s.Pages["/b.xml"] = ProgramTests.Feed("Beta", "b1");
+			return s;
+		}
+
+		static object Get(object o, Type t, string field)
+		{
+			return t.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+		}
+
+		// Presses the button with this text on a dialog.
+		static bool Press(Control root, string text)
+		{
+			foreach (Control c in root.Controls)
+			{
+				if (c is Button && c.Text.Replace("&", "") == text)
+				{
+					((Button)c).PerformClick();
+					return true;
+				}
+				if (Press(c, text))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// Types into the tree's label box and presses Enter.
+		static void Edit(AppDriver app, string text)
+		{
+			AppDriver.OnUI(() =>
+			{
+				TextBox box = (TextBox)Get(app.Tree, typeof(TreeView), "edit_text_box");
+				box.Text = text;
+				AppDriver.Invoke(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+			});
+		}
+
+		// A folder from File > New > New Folder, or the tree menu of its parent, named in its label box.
+		static ContentTreeNode Folder(AppDriver app, ContentTreeNode parent, string title)
+		{
+			if (parent == null)
+			{
+				app.Menu("File", "New", "New Folder");
+			}
+			else
+			{
+				app.TreeMenu(parent, "New", "New Folder");
+			}
+			Edit(app, title);
+			return app.Node(title);
+		}
+
+		// Types a path into the file name box of Mono's open or save dialog and presses Open or Save.
+		static void FileDialog(string path)
+		{
+			Form form = null;
+			AppDriver.WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)) != null);
+			object dialog = Get(form, form.GetType(), "owner");
+			// as a user does, let the view settle: Mono's dialog hangs if closed while it still draws image thumbnails
+			Thread.Sleep(300);
+			object view = Get(dialog, typeof(FileDialog), "mwfFileView"), thumbs = Get(view, view.GetType(), "thumbCreator");
+			if (thumbs != null)
+			{
+				lock (Get(thumbs, thumbs.GetType(), "lockobject"))
+				{
+				}
+			}
+			AppDriver.OnUI(() =>
+			{
+				((ComboBox)Get(dialog, typeof(FileDialog), "fileNameComboBox")).Text = path;
+				((Button)Get(dialog, typeof(FileDialog), "openSaveButton")).PerformClick();
+			});
+		}
+
+		static string Write(string text)
+		{
+			string path = Path.Combine(Helpers.TempDir(), "f.opml");
+			File.WriteAllText(path, text);
+			return path;
+		}
+
+		static XmlElement Outline(string file, string path)
+		{
+			XmlDocument d = new XmlDocument();
+			d.Load(file);
+			return (XmlElement)d.SelectSingleNode("/opml/body" + string.Concat(path.Split('/').Select(t => "/outline[@text='" + t + "']")));
+		}
+
+		static ArrayList Records(string table)
+		{
+			return dbUtils.Database.GetTable(table).GetRecords();
+		}
+
+		// Saves the data as Exit does, for AppDriver.Restart.
+		static void Save()
+		{
+			AppDriver.OnUI(() => dbUtils.Database.SaveRecords(Path.Combine(AppDriver.Dir, "data") + "/"));
+		}
+
+		static void Next(Form wizard, string url)
+		{
+			AppDriver.Post(() =>
+			{
+				wizard.Controls.Find("txtUrl", true)[0].Text = url;
+				Press(wizard, "Next >");
+			});
+		}
+
+		// Runs the New Subscription wizard, just opened, through its URL page to Finish.
+		static void Wizard(string url)
+		{
+			NewSubscription wizard = AppDriver.Dialog<NewSubscription>();
+			AppDriver.OnUI(() => Press(wizard, "Next >"));
+			Next(wizard, url);
+			AppDriver.OnUI(() => Press(wizard, "Finish"));
+		}
+
+		[Fact]
+		public void NewSubscriptionWizardTakesAFeedOrAWebsiteAndAddsIntoTheClickedFolder()
+		{
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				server.Pages["/site"] = "<html><head><link rel=\"alternate\" type=\"application/rss+xml\" href=\"" + server.Root + "b.xml\"></head><body>Site</body></html>";
+				server.Pages["/page"] = "<html><body>No feed</body></html>";
+				app.Menu("File", "New", "New Subscription");
+				NewSubscription wizard = AppDriver.Dialog<NewSubscription>();
+				AppDriver.OnUI(() => Press(wizard, "Next >"));
+				Next(wizard, "");
+				Assert.Equal("Please enter a Website or Rss Url", AppDriver.MessageBoxText());
+				Next(wizard, server.Root + "page");
+				Assert.Equal("This does not seem to be a valid RSS resource, please try again.", AppDriver.MessageBoxText());
+				Next(wizard, server.Root + "a.xml");
+				AppDriver.OnUI(() => Press(wizard, "Finish"));
+				AppDriver.WaitFor(() => app.Node("Alpha") != null);
+				Assert.Null(app.Node("Alpha").Parent);
+
+				ContentTreeNode sites = Folder(app, null, "Sites");
+				app.TreeMenu(sites, "New", "New Subscription");
+				Wizard(server.Root + "site");
+				AppDriver.WaitFor(() => app.Node("Beta") != null);
+				app.Idle();
+				Assert.Same(sites, app.Node("Beta").Parent);
+				Assert.Equal(3, Records("Items").Count);
+				Assert.Contains("Text of b1", app.ContentText);
+			}
+		}
+
+		[Fact]
+		public void FoldersAreMadeRenamedAndDeletedAndTheTreeOutlivesARestart()
+		{
+			using (FeedServer server = Server())
+			{
+				using (AppDriver app = AppDriver.Start())
+				{
+					ContentTreeNode work = Folder(app, null, "Work");
+					ContentTreeNode inner = Folder(app, work, "Old");
+					app.TreeMenu(inner, "Rename");
+					Edit(app, "Inner");
+					ProgramTests.Subscribe(app, server.Root + "a.xml", "Alpha");
+					app.Select(work);
+					app.TreeMenu(ProgramTests.Subscribe(app, server.Root + "b.xml", "Beta"), "Delete");
+					app.Idle();
+					Assert.Null(app.Node("Beta"));
+					Save();
+				}
+				using (AppDriver app = AppDriver.Restart())
+				{
+					Assert.Same(app.Node("Work"), app.Node("Inner").Parent);
+					Assert.Same(app.Node("Inner"), app.Node("Alpha").Parent);
+					Assert.Equal(1, app.Tree.Nodes.Count);
+					app.TreeMenu(app.Node("Work"), "Delete");
+					app.Idle();
+					Assert.Equal(0, app.Tree.Nodes.Count + Records("Tree").Count + Records("Subscriptions").Count + Records("Items").Count);
+				}
+			}
+		}
+
+		[Fact]
+		public void PropertiesShowAFoldersTitleAndAFeedsDetails()
+		{
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				app.Menu("File", "New", "New Subscription");
+				Wizard(server.Root + "a.xml");
+				AppDriver.WaitFor(() => app.Node("Alpha") != null);
+				ContentTreeNode alpha = app.Node("Alpha");
+				app.TreeMenu(Folder(app, null, "News"), "Properties");
+				PropertiesFolder folder = AppDriver.Dialog<PropertiesFolder>();
+				Assert.Equal("News", AppDriver.OnUI(() => folder.lblTitle.Text));
+				AppDriver.OnUI(() => Press(folder, "OK"));
+				app.TreeMenu(alpha, "Properties");
+				PropertiesRSS feed = AppDriver.Dialog<PropertiesRSS>();
+				Assert.Equal(new[] { "Alpha", "About Alpha", "http://site.example/", server.Root + "a.xml" }, AppDriver.OnUI(() => new[] { feed.lblTitle.Text, feed.lblDescription.Text, feed.lblHomepage.Text, feed.lblAddress.Text }));
+				AppDriver.OnUI(() => Press(feed, "OK"));
+			}
+		}
+
+		[Fact]
+		public void ImportAddsTheOpmlUnderAFolderNamedFromItsTitleOrTellsItIsNoOpml()
+		{
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				bool progress = false;
+				AppDriver.OnUI(() => app.Tree.Invalidated += delegate { progress |= Application.OpenForms.OfType<Importing>().Any(f => f.Visible); });
+				app.Menu("File", "Import Subscriptions (opml)");
+				FileDialog(Write("<opml version=\"1.1\"><head><title>My Reader</title></head><body><outline text=\"Blogs\"><outline text=\"Alpha\" type=\"rss\" xmlUrl=\"" + server.Root + "a.xml\"/></outline><outline text=\"Beta\" type=\"rss\" xmlUrl=\"" + server.Root + "b.xml\"/></body></opml>"));
+				AppDriver.WaitFor(() => app.Node("Alpha") != null && app.Node("Alpha").totalUnread == 2);
+				app.Idle();
+				Assert.Same(app.Node("My Reader"), app.Node("Blogs").Parent);
+				Assert.Same(app.Node("My Reader"), app.Node("Beta").Parent);
+				Assert.True(progress);
+				app.Menu("File", "Import Subscriptions (opml)");
+				FileDialog(Write("no opml here"));
+				Assert.StartsWith("Sorry, this is not a valid opml file.", AppDriver.MessageBoxText());
+			}
+		}
+
+		[Fact]
+		public void ExportWritesTheTreeAsNestedOutlines()
+		{
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				Folder(app, null, "News");
+				ProgramTests.Subscribe(app, server.Root + "a.xml", "Alpha");
+				string path = Path.Combine(Helpers.TempDir(), "out.opml");
+				app.Menu("File", "Export Subscriptions (opml)");
+				FileDialog(path);
+				AppDriver.WaitFor(() => File.Exists(path));
+				app.Idle();
+				Assert.Equal(server.Root + "a.xml", Outline(path, "News/Alpha").GetAttribute("xmlUrl"));
+			}
+		}
+
+		[Fact]
+		public void OptionsAreStoredInTheSettingsAndAppliedAtTheNextStart()
+		{
+			IWebProxy saved = WebRequest.DefaultWebProxy;
+			try
+			{
+				using (AppDriver app = AppDriver.Start())
+				{
+					app.Menu("Tools", "Options");
+					Options o = AppDriver.Dialog<Options>();
+					AppDriver.OnUI(() =>
+					{
+						o.cbContentInterval.SelectedIndex = 1;
+						o.cbProxy.Checked = o.checkDownload.Checked = o.cbExternaLinks.Checked = true;
+						o.tbProxyServer.Text = "http://127.0.0.1:3128";
+						o.tbUsername.Text = "user";
+						o.tbPassword.Text = "pass";
+						o.tbDir.Text = "/tmp/enc";
+						Press(o, "OK");
+					});
+					app.Idle();
+					var s = ((Record)Records("Settings")[0]).Values;
+					Assert.Equal(new object[] { 1, true, "http://127.0.0.1:3128", "user", "pass", true, "/tmp/enc", true }, new[] { "contentInterval", "manualProxy", "proxy_server", "proxy_username", "proxy_password", "enclosureDownload", "encPath", "external_links" }.Select(k => s[k]));
+					Save();
+				}
+				using (AppDriver app = AppDriver.Restart())
+				{
+					Assert.Equal(1800000, app.Field<System.Timers.Timer>("m_aggTimer").Interval);
+					WebProxy proxy = (WebProxy)WebRequest.DefaultWebProxy;
+					Assert.Equal("http://127.0.0.1:3128/ user pass", proxy.Address + " " + ((NetworkCredential)proxy.Credentials).UserName + " " + ((NetworkCredential)proxy.Credentials).Password);
+					Settings settings = app.Field<Settings>("_settings");
+					Assert.True(settings.bEnclosuresEnabled && settings.bExternalLinks && settings.sEnclosureDownloadFolder == "/tmp/enc");
+				}
+			}
+			finally
+			{
+				WebRequest.DefaultWebProxy = saved;
+			}
+		}
+
+		[Fact]
+		public void EnclosuresOfStoredItemsAreDownloadedByTheTimerAndShownInATab()
+		{
+			string dir = Helpers.TempDir();
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				server.Pages["/e.xml"] = ProgramTests.Feed("Casts", "c1").Replace("</item>", "<enclosure url=\"" + server.Root + "c1.mp3\" length=\"4\" type=\"audio/mpeg\"/></item>");
+				server.Pages["/c1.mp3"] = "tune";
+				app.Menu("Tools", "Options");
+				Options o = AppDriver.Dialog<Options>();
+				AppDriver.OnUI(() =>
+				{
+					o.checkDownload.Checked = true;
+					o.tbDir.Text = dir;
+					Press(o, "OK");
+				});
+				ProgramTests.Subscribe(app, server.Root + "e.xml", "Casts");
+				AppDriver.OnUI(() => AppDriver.Invoke(app.Form, "m_encTimer_Elapsed", null, null));
+				AppDriver.WaitFor(() => File.Exists(Path.Combine(dir, "c1.mp3")));
+				AppDriver.WaitFor(() => (bool)((Record)Records("Items")[0]).Values["enclosureDownloaded"]);
+				Assert.Equal("tune", File.ReadAllText(Path.Combine(dir, "c1.mp3")));
+				app.Menu("View", "Enclosures");
+				AppDriver.WaitFor(() => app.TabTitles.Contains(dir));
+			}
+		}
+
+		[Fact]
+		public void TheWindowHidesToTheTrayAndExitPurgesSavesExportsAndQuits()
+		{
+			string opml = Path.GetFullPath("mySubs.opml");
+			File.Delete(opml);
+			using (FeedServer server = Server())
+			{
+				server.Pages["/m.xml"] = ProgramTests.Feed("Many", "m1", "m2", "m3", "m4", "m5", "m6", "m7");
+				using (AppDriver app = AppDriver.Start())
+				{
+					Folder(app, null, "F");
+					ProgramTests.Subscribe(app, server.Root + "m.xml", "Many");
+					server.Pages["/m.xml"] = ProgramTests.Feed("Many", "m1");
+					app.Menu("Tools", "Refresh Subscriptions");
+					app.Menu("View", "Titles Only");
+					app.Idle();
+					AppDriver.OnUI(() => app.Form.Close());
+					Assert.False(AppDriver.OnUI(() => app.Form.Visible));
+					AppDriver.OnUI(() => AppDriver.Invoke(Get(app.Field<JCMLib.NotifyIconEx>("notifyIcon1"), typeof(JCMLib.NotifyIconEx), "icon"), "OnDoubleClick", EventArgs.Empty));
+					Assert.True(AppDriver.OnUI(() => app.Form.Visible));
+					AppDriver.OnUI(() => app.Form.Close());
+					app.ContextMenu("_contextMenuNotify", "Open");
+					AppDriver.WaitFor(() => app.Form.Visible);
+					app.Menu("File", "Exit");
+					Assert.True(AppDriver.Quit());
+				}
+				using (AppDriver app = AppDriver.Restart())
+				{
+					Assert.True(app.Field<bool>("_bTitlesOnly"));
+					Assert.Equal(server.Root + "m.xml", Outline(opml, "F/Many").GetAttribute("xmlUrl"));
+					Assert.Equal(7, Records("Items").Count);
+					app.ContextMenu("_contextMenuNotify", "Exit");
+					// Mono posts the quit to the first UI thread, which has ended: the window closed and disposed is the sign here
+					AppDriver.WaitFor(() => app.Form.IsDisposed);
+				}
+				using (AppDriver app = AppDriver.Restart())
+				{
+					Assert.Equal(6, Records("Items").Count);
+				}
+			}
+		}
+
+		[Fact]
+		public void ALaterRunRefreshesEveryFeedAndANewVersionOpensTheUpdatePage()
+		{
+			using (FeedServer server = Server())
+			{
+				using (AppDriver app = AppDriver.Start())
+				{
+					ProgramTests.Subscribe(app, server.Root + "b.xml", "Beta");
+					Assert.Equal(1, app.TabTitles.Length);
+					((Record)Records("Settings")[0]).Values.Remove(Application.ProductVersion);
+					Save();
+				}
+				server.Pages["/b.xml"] = ProgramTests.Feed("Beta", "b1", "b2");
+				using (AppDriver app = AppDriver.Restart())
+				{
+					AppDriver.WaitFor(() => app.Node("Beta").totalUnread == 2);
+					AppDriver.WaitFor(() => app.TabTitles.Contains("What's new"));
+				}
+			}
+		}
+
+		static Process Launch(string feed)
+		{
+			return Process.Start(new ProcessStartInfo("mono", "\"Vox Lite.exe\" feed:" + feed) { WorkingDirectory = AppDriver.Dir, UseShellExecute = false });
+		}
+
+		[Fact]
+		public void TheLauncherSubscribesAFeedAndASecondLaunchHandsItsFeedToTheFirst()
+		{
+			using (FeedServer server = Server())
+			using (Process first = Launch(server.Root + "a.xml"))
+			{
+				try
+				{
+					AppDriver.WaitFor(() => server.Requests.Contains("/a.xml"), 60);
+					using (Process second = Launch(server.Root + "b.xml"))
+					{
+						bool handed = second.WaitForExit(30000);
+						if (!handed)
+						{
+							second.Kill();
+						}
+						Assert.True(handed);
+					}
+					AppDriver.WaitFor(() => server.Requests.Contains("/b.xml"));
+					Assert.False(first.HasExited);
+				}
+				finally
+				{
+					first.Kill();
+				}
+			}
+		}
+
+		// The rules the jobs rest on.
+
+		[Fact]
+		public void TheTreeTableKeepsNestingTitlesAndOrderAndADeletedFolderTakesAllBelowIt()
+		{
+			Helpers.NewDatabase();
+			rssSubscriptions subs = new rssSubscriptions();
+			PersonalTreeView tree = new PersonalTreeView();
+			FolderTreeNode a = tree.createNewFolder2(null), b = tree.createNewFolder2(a), c = tree.createNewFolder2(b);
+			tree.createNewFolder2(null);
+			tree.UpdateTitle("A", a);
+			tree.UpdateTitle("B", b);
+			RSSFile rss = new RSSFile();
+			rss.channel.title = "Feed";
+			rss.url = "http://feed.example/";
+			tree.addRssSubscription(subs.Add(rss, rss.url), c);
+			tree.createNewFolder2(b);
+			Func<string> shape = () =>
+			{
+				PersonalTreeView again = new PersonalTreeView();
+				again.Populate2(null);
+				return string.Join(", ", Flat(again.Nodes));
+			};
+			Assert.Equal("A, A/B, A/B/New Folder, A/B/New Folder/Feed, A/B/New Folder, New Folder", shape());
+			tree.deleteFolder(a, subs);
+			Assert.Equal("New Folder", shape());
+			Assert.Empty(subs.subscriptions);
+			Assert.Empty(Records("Subscriptions"));
+		}
+
+		static System.Collections.Generic.IEnumerable<string> Flat(TreeNodeCollection nodes)
+		{
+			return nodes.Cast<ContentTreeNode>().SelectMany(n => new[] { n.title }.Concat(Flat(n.Nodes).Select(t => n.title + "/" + t)));
+		}
+
+		static string NoGuid(params string[] items)
+		{
+			return ProgramTests.Feed("Plain").Replace("</channel>", string.Concat(items.Select(i => i.Split(' ')).Select(p => "<item><title>" + p[0] + "</title><link>http://site.example/" + p[1] + "</link><description>" + p[2] + "</description></item>")) + "</channel>");
+		}
+
+		[Fact]
+		public void ItemsWithoutAGuidAreStoredOnceIfTitleOrLinkOrDescriptionMatches()
+		{
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				server.Pages["/n.xml"] = NoGuid("t1 l1 d1");
+				ProgramTests.Subscribe(app, server.Root + "n.xml", "Plain");
+				server.Pages["/n.xml"] = NoGuid("t1 l1 d1", "t1 l2 d2", "t3 l1 d3", "t4 l4 d1", "t5 l5 d5");
+				app.Menu("Tools", "Refresh Subscriptions");
+				app.Idle();
+				Assert.Equal(new[] { "t1", "t5" }, Records("Items").Cast<Record>().Select(r => (string)r.Values["title"]).OrderBy(t => t));
+			}
+		}
+
+		[Fact]
+		public void OpmlOutlinesWithChildrenOrNoFeedAreFoldersAndExportKeepsTheirNesting()
+		{
+			using (FeedServer server = Server())
+			using (AppDriver app = AppDriver.Start())
+			{
+				string a = server.Root + "a.xml";
+				app.Menu("File", "Import Subscriptions (opml)");
+				FileDialog(Write("<opml><body><outline text='L1'><outline text='L2'><outline title='Alpha' xmlurl='" + a + "'/></outline><outline text='Empty'/><outline text='Link' type='link'/></outline></body></opml>"));
+				AppDriver.WaitFor(() => app.Node("Alpha") != null);
+				app.Idle();
+				string path = Path.Combine(Helpers.TempDir(), "out.opml");
+				app.Menu("File", "Export Subscriptions (opml)");
+				FileDialog(path);
+				AppDriver.WaitFor(() => File.Exists(path));
+				app.Idle();
+				Assert.Equal(a, Outline(path, "Imported Subscriptions/L1/L2/Alpha").GetAttribute("xmlUrl"));
+				Assert.Equal("", Outline(path, "Imported Subscriptions/L1/Empty").GetAttribute("type"));
+				Assert.Null(Outline(path, "Imported Subscriptions/L1/Link"));
+			}
+		}
+	}
+}
