@@ -14,7 +14,7 @@ namespace Tests
 	public class AppDriver : IDisposable
 	{
 		static Control ui;
-		static Thread uiThread;
+		public static volatile int Quits;
 		public NewsAggregator Form;
 		public static string Dir = AppDomain.CurrentDomain.BaseDirectory;
 
@@ -26,18 +26,21 @@ namespace Tests
 				ui = new Control();
 				ui.CreateControl();
 				ready.Set();
-				Application.Run();
+				// File > Exit ends the loop: count it and run again, for the tests that follow
+				for (;; Quits++)
+				{
+					Application.Run();
+				}
 			});
 			t.SetApartmentState(ApartmentState.STA);
 			t.IsBackground = true;
-			uiThread = t;
 			t.Start();
 			ready.WaitOne();
 		}
 
 		public static T OnUI<T>(Func<T> f)
 		{
-			if (ui == null || !ui.IsHandleCreated || !uiThread.IsAlive)
+			if (ui == null || !ui.IsHandleCreated)
 			{
 				StartUIThread();
 			}
@@ -84,12 +87,6 @@ namespace Tests
 			});
 			app.Idle();
 			return app;
-		}
-
-		// Waits for the program to quit: the UI thread's loop ends (the next OnUI starts a new one).
-		public static bool Quit()
-		{
-			return uiThread.Join(20000);
 		}
 
 		public T Field<T>(string name)
@@ -177,12 +174,14 @@ namespace Tests
 		{
 			Form box = null;
 			WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible)) != null);
-			return OnUI(() =>
+			string text = OnUI(() =>
 			{
-				string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
 				box.Close();
-				return text;
+				return (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
 			});
+			// a box the aggregator's worker showed closes on that thread
+			WaitFor(() => !box.Visible);
+			return text;
 		}
 
 		public ContentTreeNode Node(string title)

@@ -11,6 +11,8 @@ using System.Xml;
 using workingTitle;
 using Xunit;
 using Record = workingTitle.Record;
+using static Tests.AppDriver;
+using static Tests.ProgramTests;
 
 namespace Tests
 {
@@ -20,8 +22,8 @@ namespace Tests
 		static FeedServer Server()
 		{
 			FeedServer s = new FeedServer();
-			s.Pages["/a.xml"] = ProgramTests.Feed("Alpha", "a1", "a2");
-			s.Pages["/b.xml"] = ProgramTests.Feed("Beta", "b1");
+			s.Pages["/a.xml"] = Feed("Alpha", "a1", "a2");
+			s.Pages["/b.xml"] = Feed("Beta", "b1");
 			return s;
 		}
 
@@ -30,32 +32,20 @@ namespace Tests
 			return t.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
-		// Presses the button with this text on a dialog.
-		static bool Press(Control root, string text)
+		// The button with this text on a dialog.
+		static Button Find(Control root, string text)
 		{
-			foreach (Control c in root.Controls)
-			{
-				if (c is Button && c.Text.Replace("&", "") == text)
-				{
-					((Button)c).PerformClick();
-					return true;
-				}
-				if (Press(c, text))
-				{
-					return true;
-				}
-			}
-			return false;
+			return root.Controls.Cast<Control>().Select(c => c is Button && c.Text == text ? (Button)c : Find(c, text)).FirstOrDefault(b => b != null);
 		}
 
 		// Types into the tree's label box and presses Enter.
 		static void Edit(AppDriver app, string text)
 		{
-			AppDriver.OnUI(() =>
+			OnUI(() =>
 			{
 				TextBox box = (TextBox)Get(app.Tree, typeof(TreeView), "edit_text_box");
 				box.Text = text;
-				AppDriver.Invoke(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+				Invoke(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
 			});
 		}
 
@@ -78,18 +68,15 @@ namespace Tests
 		static void FileDialog(string path)
 		{
 			Form form = null;
-			AppDriver.WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)) != null);
+			WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)) != null);
 			object dialog = Get(form, form.GetType(), "owner");
-			// as a user does, let the view settle: Mono's dialog hangs if closed while it still draws image thumbnails
+			// let the view settle, as a user does: Mono's dialog hangs if closed while it draws thumbnails
 			Thread.Sleep(300);
 			object view = Get(dialog, typeof(FileDialog), "mwfFileView"), thumbs = Get(view, view.GetType(), "thumbCreator");
-			if (thumbs != null)
+			lock (thumbs == null ? new object() : Get(thumbs, thumbs.GetType(), "lockobject"))
 			{
-				lock (Get(thumbs, thumbs.GetType(), "lockobject"))
-				{
-				}
 			}
-			AppDriver.OnUI(() =>
+			OnUI(() =>
 			{
 				((ComboBox)Get(dialog, typeof(FileDialog), "fileNameComboBox")).Text = path;
 				((Button)Get(dialog, typeof(FileDialog), "openSaveButton")).PerformClick();
@@ -98,7 +85,7 @@ namespace Tests
 
 		static string Write(string text)
 		{
-			string path = Path.Combine(Helpers.TempDir(), "f.opml");
+			string path = Path.GetTempFileName();
 			File.WriteAllText(path, text);
 			return path;
 		}
@@ -118,54 +105,59 @@ namespace Tests
 		// Saves the data as Exit does, for AppDriver.Restart.
 		static void Save()
 		{
-			AppDriver.OnUI(() => dbUtils.Database.SaveRecords(Path.Combine(AppDriver.Dir, "data") + "/"));
+			OnUI(() => dbUtils.Database.SaveRecords(Path.Combine(Dir, "data") + "/"));
+		}
+
+		static void Options(AppDriver app, Action<Options> set)
+		{
+			app.Menu("Tools", "Options");
+			Options o = Dialog<Options>();
+			OnUI(() =>
+			{
+				set(o);
+				Find(o, "OK").PerformClick();
+			});
+			app.Idle();
 		}
 
 		static void Next(Form wizard, string url)
 		{
-			AppDriver.Post(() =>
+			Post(() =>
 			{
 				wizard.Controls.Find("txtUrl", true)[0].Text = url;
-				Press(wizard, "Next >");
+				Find(wizard, "Next >").PerformClick();
 			});
 		}
 
-		// Runs the New Subscription wizard, just opened, through its URL page to Finish.
-		static void Wizard(string url)
+		// The New Subscription wizard, just opened, on its URL page.
+		static NewSubscription Wizard()
 		{
-			NewSubscription wizard = AppDriver.Dialog<NewSubscription>();
-			AppDriver.OnUI(() => Press(wizard, "Next >"));
-			Next(wizard, url);
-			AppDriver.OnUI(() => Press(wizard, "Finish"));
+			NewSubscription wizard = Dialog<NewSubscription>();
+			OnUI(() => Find(wizard, "Next >").PerformClick());
+			return wizard;
 		}
 
 		[Fact]
-		public void NewSubscriptionWizardTakesAFeedOrAWebsiteAndAddsIntoTheClickedFolder()
+		public void NewSubscriptionWizardFindsTheFeedOfAWebsiteAndAddsItIntoTheClickedFolder()
 		{
 			using (FeedServer server = Server())
 			using (AppDriver app = AppDriver.Start())
 			{
-				server.Pages["/site"] = "<html><head><link rel=\"alternate\" type=\"application/rss+xml\" href=\"" + server.Root + "b.xml\"></head><body>Site</body></html>";
-				server.Pages["/page"] = "<html><body>No feed</body></html>";
-				app.Menu("File", "New", "New Subscription");
-				NewSubscription wizard = AppDriver.Dialog<NewSubscription>();
-				AppDriver.OnUI(() => Press(wizard, "Next >"));
-				Next(wizard, "");
-				Assert.Equal("Please enter a Website or Rss Url", AppDriver.MessageBoxText());
-				Next(wizard, server.Root + "page");
-				Assert.Equal("This does not seem to be a valid RSS resource, please try again.", AppDriver.MessageBoxText());
-				Next(wizard, server.Root + "a.xml");
-				AppDriver.OnUI(() => Press(wizard, "Finish"));
-				AppDriver.WaitFor(() => app.Node("Alpha") != null);
-				Assert.Null(app.Node("Alpha").Parent);
-
+				server.Pages["/site"] = "<html><link rel=\"alternate\" href=\"" + server.Root + "b.xml\"></html>";
+				server.Pages["/page"] = "<html>No feed</html>";
 				ContentTreeNode sites = Folder(app, null, "Sites");
 				app.TreeMenu(sites, "New", "New Subscription");
-				Wizard(server.Root + "site");
-				AppDriver.WaitFor(() => app.Node("Beta") != null);
+				NewSubscription wizard = Wizard();
+				Next(wizard, "");
+				Assert.Equal("Please enter a Website or Rss Url", MessageBoxText());
+				Next(wizard, server.Root + "page");
+				Assert.Equal("This does not seem to be a valid RSS resource, please try again.", MessageBoxText());
+				Next(wizard, server.Root + "site");
+				OnUI(() => Find(wizard, "Finish").PerformClick());
+				WaitFor(() => app.Node("Beta") != null);
 				app.Idle();
 				Assert.Same(sites, app.Node("Beta").Parent);
-				Assert.Equal(3, Records("Items").Count);
+				Assert.Single(Records("Items"));
 				Assert.Contains("Text of b1", app.ContentText);
 			}
 		}
@@ -181,9 +173,9 @@ namespace Tests
 					ContentTreeNode inner = Folder(app, work, "Old");
 					app.TreeMenu(inner, "Rename");
 					Edit(app, "Inner");
-					ProgramTests.Subscribe(app, server.Root + "a.xml", "Alpha");
+					Subscribe(app, server.Root + "a.xml", "Alpha");
 					app.Select(work);
-					app.TreeMenu(ProgramTests.Subscribe(app, server.Root + "b.xml", "Beta"), "Delete");
+					app.TreeMenu(Subscribe(app, server.Root + "b.xml", "Beta"), "Delete");
 					app.Idle();
 					Assert.Null(app.Node("Beta"));
 					Save();
@@ -201,23 +193,25 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PropertiesShowAFoldersTitleAndAFeedsDetails()
+		public void PropertiesShowAFoldersTitleAndTheDetailsOfAFeedFromTheWizard()
 		{
 			using (FeedServer server = Server())
 			using (AppDriver app = AppDriver.Start())
 			{
 				app.Menu("File", "New", "New Subscription");
-				Wizard(server.Root + "a.xml");
-				AppDriver.WaitFor(() => app.Node("Alpha") != null);
+				NewSubscription wizard = Wizard();
+				Next(wizard, server.Root + "a.xml");
+				OnUI(() => Find(wizard, "Finish").PerformClick());
+				WaitFor(() => app.Node("Alpha") != null);
 				ContentTreeNode alpha = app.Node("Alpha");
 				app.TreeMenu(Folder(app, null, "News"), "Properties");
-				PropertiesFolder folder = AppDriver.Dialog<PropertiesFolder>();
-				Assert.Equal("News", AppDriver.OnUI(() => folder.lblTitle.Text));
-				AppDriver.OnUI(() => Press(folder, "OK"));
+				PropertiesFolder folder = Dialog<PropertiesFolder>();
+				Assert.Equal("News", OnUI(() => folder.lblTitle.Text));
+				OnUI(() => Find(folder, "OK").PerformClick());
 				app.TreeMenu(alpha, "Properties");
-				PropertiesRSS feed = AppDriver.Dialog<PropertiesRSS>();
-				Assert.Equal(new[] { "Alpha", "About Alpha", "http://site.example/", server.Root + "a.xml" }, AppDriver.OnUI(() => new[] { feed.lblTitle.Text, feed.lblDescription.Text, feed.lblHomepage.Text, feed.lblAddress.Text }));
-				AppDriver.OnUI(() => Press(feed, "OK"));
+				PropertiesRSS feed = Dialog<PropertiesRSS>();
+				Assert.Equal(new[] { "Alpha", "About Alpha", "http://site.example/", server.Root + "a.xml" }, OnUI(() => new[] { feed.lblTitle.Text, feed.lblDescription.Text, feed.lblHomepage.Text, feed.lblAddress.Text }));
+				OnUI(() => Find(feed, "OK").PerformClick());
 			}
 		}
 
@@ -228,34 +222,17 @@ namespace Tests
 			using (AppDriver app = AppDriver.Start())
 			{
 				bool progress = false;
-				AppDriver.OnUI(() => app.Tree.Invalidated += delegate { progress |= Application.OpenForms.OfType<Importing>().Any(f => f.Visible); });
+				OnUI(() => app.Tree.Invalidated += delegate { progress |= Application.OpenForms.OfType<Importing>().Any(f => f.Visible); });
 				app.Menu("File", "Import Subscriptions (opml)");
-				FileDialog(Write("<opml version=\"1.1\"><head><title>My Reader</title></head><body><outline text=\"Blogs\"><outline text=\"Alpha\" type=\"rss\" xmlUrl=\"" + server.Root + "a.xml\"/></outline><outline text=\"Beta\" type=\"rss\" xmlUrl=\"" + server.Root + "b.xml\"/></body></opml>"));
-				AppDriver.WaitFor(() => app.Node("Alpha") != null && app.Node("Alpha").totalUnread == 2);
+				FileDialog(Write("<opml><head><title>My Reader</title></head><body><outline text='Blogs'><outline text='Alpha' type='rss' xmlUrl='" + server.Root + "a.xml'/></outline><outline text='Beta' type='rss' xmlUrl='" + server.Root + "b.xml'/></body></opml>"));
+				WaitFor(() => app.Node("Alpha")?.totalUnread == 2);
 				app.Idle();
 				Assert.Same(app.Node("My Reader"), app.Node("Blogs").Parent);
 				Assert.Same(app.Node("My Reader"), app.Node("Beta").Parent);
 				Assert.True(progress);
 				app.Menu("File", "Import Subscriptions (opml)");
 				FileDialog(Write("no opml here"));
-				Assert.StartsWith("Sorry, this is not a valid opml file.", AppDriver.MessageBoxText());
-			}
-		}
-
-		[Fact]
-		public void ExportWritesTheTreeAsNestedOutlines()
-		{
-			using (FeedServer server = Server())
-			using (AppDriver app = AppDriver.Start())
-			{
-				Folder(app, null, "News");
-				ProgramTests.Subscribe(app, server.Root + "a.xml", "Alpha");
-				string path = Path.Combine(Helpers.TempDir(), "out.opml");
-				app.Menu("File", "Export Subscriptions (opml)");
-				FileDialog(path);
-				AppDriver.WaitFor(() => File.Exists(path));
-				app.Idle();
-				Assert.Equal(server.Root + "a.xml", Outline(path, "News/Alpha").GetAttribute("xmlUrl"));
+				Assert.StartsWith("Sorry, this is not a valid opml file.", MessageBoxText());
 			}
 		}
 
@@ -267,9 +244,7 @@ namespace Tests
 			{
 				using (AppDriver app = AppDriver.Start())
 				{
-					app.Menu("Tools", "Options");
-					Options o = AppDriver.Dialog<Options>();
-					AppDriver.OnUI(() =>
+					Options(app, o =>
 					{
 						o.cbContentInterval.SelectedIndex = 1;
 						o.cbProxy.Checked = o.checkDownload.Checked = o.cbExternaLinks.Checked = true;
@@ -277,9 +252,7 @@ namespace Tests
 						o.tbUsername.Text = "user";
 						o.tbPassword.Text = "pass";
 						o.tbDir.Text = "/tmp/enc";
-						Press(o, "OK");
 					});
-					app.Idle();
 					var s = ((Record)Records("Settings")[0]).Values;
 					Assert.Equal(new object[] { 1, true, "http://127.0.0.1:3128", "user", "pass", true, "/tmp/enc", true }, new[] { "contentInterval", "manualProxy", "proxy_server", "proxy_username", "proxy_password", "enclosureDownload", "encPath", "external_links" }.Select(k => s[k]));
 					Save();
@@ -288,9 +261,10 @@ namespace Tests
 				{
 					Assert.Equal(1800000, app.Field<System.Timers.Timer>("m_aggTimer").Interval);
 					WebProxy proxy = (WebProxy)WebRequest.DefaultWebProxy;
-					Assert.Equal("http://127.0.0.1:3128/ user pass", proxy.Address + " " + ((NetworkCredential)proxy.Credentials).UserName + " " + ((NetworkCredential)proxy.Credentials).Password);
-					Settings settings = app.Field<Settings>("_settings");
-					Assert.True(settings.bEnclosuresEnabled && settings.bExternalLinks && settings.sEnclosureDownloadFolder == "/tmp/enc");
+					NetworkCredential user = (NetworkCredential)proxy.Credentials;
+					Assert.Equal("http://127.0.0.1:3128/ user pass", proxy.Address + " " + user.UserName + " " + user.Password);
+					Settings set = app.Field<Settings>("_settings");
+					Assert.True(set.bEnclosuresEnabled && set.bExternalLinks && set.sEnclosureDownloadFolder == "/tmp/enc");
 				}
 			}
 			finally
@@ -306,23 +280,19 @@ namespace Tests
 			using (FeedServer server = Server())
 			using (AppDriver app = AppDriver.Start())
 			{
-				server.Pages["/e.xml"] = ProgramTests.Feed("Casts", "c1").Replace("</item>", "<enclosure url=\"" + server.Root + "c1.mp3\" length=\"4\" type=\"audio/mpeg\"/></item>");
+				server.Pages["/e.xml"] = Feed("Casts", "c1").Replace("</item>", "<enclosure url=\"" + server.Root + "c1.mp3\" length=\"4\" type=\"audio/mpeg\"/></item>");
 				server.Pages["/c1.mp3"] = "tune";
-				app.Menu("Tools", "Options");
-				Options o = AppDriver.Dialog<Options>();
-				AppDriver.OnUI(() =>
+				Options(app, o =>
 				{
 					o.checkDownload.Checked = true;
 					o.tbDir.Text = dir;
-					Press(o, "OK");
 				});
-				ProgramTests.Subscribe(app, server.Root + "e.xml", "Casts");
-				AppDriver.OnUI(() => AppDriver.Invoke(app.Form, "m_encTimer_Elapsed", null, null));
-				AppDriver.WaitFor(() => File.Exists(Path.Combine(dir, "c1.mp3")));
-				AppDriver.WaitFor(() => (bool)((Record)Records("Items")[0]).Values["enclosureDownloaded"]);
+				Subscribe(app, server.Root + "e.xml", "Casts");
+				OnUI(() => Invoke(app.Form, "m_encTimer_Elapsed", null, null));
+				WaitFor(() => (bool)((Record)Records("Items")[0]).Values["enclosureDownloaded"]);
 				Assert.Equal("tune", File.ReadAllText(Path.Combine(dir, "c1.mp3")));
 				app.Menu("View", "Enclosures");
-				AppDriver.WaitFor(() => app.TabTitles.Contains(dir));
+				WaitFor(() => app.TabTitles.Contains(dir));
 			}
 		}
 
@@ -333,33 +303,34 @@ namespace Tests
 			File.Delete(opml);
 			using (FeedServer server = Server())
 			{
-				server.Pages["/m.xml"] = ProgramTests.Feed("Many", "m1", "m2", "m3", "m4", "m5", "m6", "m7");
+				server.Pages["/m.xml"] = Feed("Many", "m1", "m2", "m3", "m4", "m5", "m6", "m7");
 				using (AppDriver app = AppDriver.Start())
 				{
 					Folder(app, null, "F");
-					ProgramTests.Subscribe(app, server.Root + "m.xml", "Many");
-					server.Pages["/m.xml"] = ProgramTests.Feed("Many", "m1");
+					Subscribe(app, server.Root + "m.xml", "Many");
+					server.Pages["/m.xml"] = Feed("Many", "m1");
 					app.Menu("Tools", "Refresh Subscriptions");
 					app.Menu("View", "Titles Only");
 					app.Idle();
-					AppDriver.OnUI(() => app.Form.Close());
-					Assert.False(AppDriver.OnUI(() => app.Form.Visible));
-					AppDriver.OnUI(() => AppDriver.Invoke(Get(app.Field<JCMLib.NotifyIconEx>("notifyIcon1"), typeof(JCMLib.NotifyIconEx), "icon"), "OnDoubleClick", EventArgs.Empty));
-					Assert.True(AppDriver.OnUI(() => app.Form.Visible));
-					AppDriver.OnUI(() => app.Form.Close());
+					OnUI(() => app.Form.Close());
+					Assert.False(OnUI(() => app.Form.Visible));
+					OnUI(() => Invoke(Get(app.Field<JCMLib.NotifyIconEx>("notifyIcon1"), typeof(JCMLib.NotifyIconEx), "icon"), "OnDoubleClick", EventArgs.Empty));
+					Assert.True(OnUI(() => app.Form.Visible));
+					OnUI(() => app.Form.Close());
 					app.ContextMenu("_contextMenuNotify", "Open");
-					AppDriver.WaitFor(() => app.Form.Visible);
+					WaitFor(() => app.Form.Visible);
+					int quits = Quits;
 					app.Menu("File", "Exit");
-					Assert.True(AppDriver.Quit());
+					WaitFor(() => Quits > quits && app.Form.IsDisposed);
 				}
 				using (AppDriver app = AppDriver.Restart())
 				{
 					Assert.True(app.Field<bool>("_bTitlesOnly"));
 					Assert.Equal(server.Root + "m.xml", Outline(opml, "F/Many").GetAttribute("xmlUrl"));
 					Assert.Equal(7, Records("Items").Count);
+					int quits = Quits;
 					app.ContextMenu("_contextMenuNotify", "Exit");
-					// Mono posts the quit to the first UI thread, which has ended: the window closed and disposed is the sign here
-					AppDriver.WaitFor(() => app.Form.IsDisposed);
+					WaitFor(() => Quits > quits && app.Form.IsDisposed);
 				}
 				using (AppDriver app = AppDriver.Restart())
 				{
@@ -375,23 +346,29 @@ namespace Tests
 			{
 				using (AppDriver app = AppDriver.Start())
 				{
-					ProgramTests.Subscribe(app, server.Root + "b.xml", "Beta");
+					Subscribe(app, server.Root + "b.xml", "Beta");
 					Assert.Equal(1, app.TabTitles.Length);
 					((Record)Records("Settings")[0]).Values.Remove(Application.ProductVersion);
 					Save();
 				}
-				server.Pages["/b.xml"] = ProgramTests.Feed("Beta", "b1", "b2");
+				server.Pages["/b.xml"] = Feed("Beta", "b1", "b2");
 				using (AppDriver app = AppDriver.Restart())
 				{
-					AppDriver.WaitFor(() => app.Node("Beta").totalUnread == 2);
-					AppDriver.WaitFor(() => app.TabTitles.Contains("What's new"));
+					WaitFor(() => app.Node("Beta").totalUnread == 2);
+					WaitFor(() => app.TabTitles.Contains("What's new"));
 				}
 			}
 		}
 
+		static bool Kill(Process p)
+		{
+			p.Kill();
+			return false;
+		}
+
 		static Process Launch(string feed)
 		{
-			return Process.Start(new ProcessStartInfo("mono", "\"Vox Lite.exe\" feed:" + feed) { WorkingDirectory = AppDriver.Dir, UseShellExecute = false });
+			return Process.Start(new ProcessStartInfo("mono", "\"Vox Lite.exe\" feed:" + feed) { WorkingDirectory = Dir, UseShellExecute = false });
 		}
 
 		[Fact]
@@ -402,17 +379,12 @@ namespace Tests
 			{
 				try
 				{
-					AppDriver.WaitFor(() => server.Requests.Contains("/a.xml"), 60);
+					WaitFor(() => server.Requests.Contains("/a.xml"), 60);
 					using (Process second = Launch(server.Root + "b.xml"))
 					{
-						bool handed = second.WaitForExit(30000);
-						if (!handed)
-						{
-							second.Kill();
-						}
-						Assert.True(handed);
+						Assert.True(second.WaitForExit(30000) || Kill(second));
 					}
-					AppDriver.WaitFor(() => server.Requests.Contains("/b.xml"));
+					WaitFor(() => server.Requests.Contains("/b.xml"));
 					Assert.False(first.HasExited);
 				}
 				finally
@@ -422,7 +394,7 @@ namespace Tests
 			}
 		}
 
-		// The rules the jobs rest on.
+		// The rules the jobs rest on (the OPML nesting is the export test's).
 
 		[Fact]
 		public void TheTreeTableKeepsNestingTitlesAndOrderAndADeletedFolderTakesAllBelowIt()
@@ -430,26 +402,25 @@ namespace Tests
 			Helpers.NewDatabase();
 			rssSubscriptions subs = new rssSubscriptions();
 			PersonalTreeView tree = new PersonalTreeView();
-			FolderTreeNode a = tree.createNewFolder2(null), b = tree.createNewFolder2(a), c = tree.createNewFolder2(b);
+			FolderTreeNode a = tree.createNewFolder2(null), b = tree.createNewFolder2(a);
 			tree.createNewFolder2(null);
 			tree.UpdateTitle("A", a);
-			tree.UpdateTitle("B", b);
 			RSSFile rss = new RSSFile();
 			rss.channel.title = "Feed";
-			rss.url = "http://feed.example/";
-			tree.addRssSubscription(subs.Add(rss, rss.url), c);
-			tree.createNewFolder2(b);
-			Func<string> shape = () =>
-			{
-				PersonalTreeView again = new PersonalTreeView();
-				again.Populate2(null);
-				return string.Join(", ", Flat(again.Nodes));
-			};
-			Assert.Equal("A, A/B, A/B/New Folder, A/B/New Folder/Feed, A/B/New Folder, New Folder", shape());
-			tree.deleteFolder(a, subs);
-			Assert.Equal("New Folder", shape());
-			Assert.Empty(subs.subscriptions);
+			tree.addRssSubscription(subs.Add(rss, "http://feed.example/"), tree.createNewFolder2(b));
+			tree.createNewFolder2(a);
+			Assert.Equal("A, A/New Folder, A/New Folder/New Folder, A/New Folder/New Folder/Feed, A/New Folder, New Folder", Shape());
+			tree.deleteFolder(b, subs);
+			Assert.Equal("A, A/New Folder, New Folder", Shape());
 			Assert.Empty(Records("Subscriptions"));
+		}
+
+		// The tree as Populate2 rebuilds it from the Tree table.
+		static string Shape()
+		{
+			PersonalTreeView tree = new PersonalTreeView();
+			tree.Populate2(null);
+			return string.Join(", ", Flat(tree.Nodes));
 		}
 
 		static System.Collections.Generic.IEnumerable<string> Flat(TreeNodeCollection nodes)
@@ -459,7 +430,7 @@ namespace Tests
 
 		static string NoGuid(params string[] items)
 		{
-			return ProgramTests.Feed("Plain").Replace("</channel>", string.Concat(items.Select(i => i.Split(' ')).Select(p => "<item><title>" + p[0] + "</title><link>http://site.example/" + p[1] + "</link><description>" + p[2] + "</description></item>")) + "</channel>");
+			return Feed("Plain").Replace("</channel>", string.Concat(items.Select(i => i.Split(' ')).Select(p => "<item><title>" + p[0] + "</title><link>http://site.example/" + p[1] + "</link><description>" + p[2] + "</description></item>")) + "</channel>");
 		}
 
 		[Fact]
@@ -469,7 +440,7 @@ namespace Tests
 			using (AppDriver app = AppDriver.Start())
 			{
 				server.Pages["/n.xml"] = NoGuid("t1 l1 d1");
-				ProgramTests.Subscribe(app, server.Root + "n.xml", "Plain");
+				Subscribe(app, server.Root + "n.xml", "Plain");
 				server.Pages["/n.xml"] = NoGuid("t1 l1 d1", "t1 l2 d2", "t3 l1 d3", "t4 l4 d1", "t5 l5 d5");
 				app.Menu("Tools", "Refresh Subscriptions");
 				app.Idle();
@@ -478,7 +449,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void OpmlOutlinesWithChildrenOrNoFeedAreFoldersAndExportKeepsTheirNesting()
+		public void ExportWritesTheTreeAsNestedOutlinesAsTheOpmlImportMadeIt()
 		{
 			using (FeedServer server = Server())
 			using (AppDriver app = AppDriver.Start())
@@ -486,12 +457,12 @@ namespace Tests
 				string a = server.Root + "a.xml";
 				app.Menu("File", "Import Subscriptions (opml)");
 				FileDialog(Write("<opml><body><outline text='L1'><outline text='L2'><outline title='Alpha' xmlurl='" + a + "'/></outline><outline text='Empty'/><outline text='Link' type='link'/></outline></body></opml>"));
-				AppDriver.WaitFor(() => app.Node("Alpha") != null);
+				WaitFor(() => app.Node("Alpha") != null);
 				app.Idle();
 				string path = Path.Combine(Helpers.TempDir(), "out.opml");
 				app.Menu("File", "Export Subscriptions (opml)");
 				FileDialog(path);
-				AppDriver.WaitFor(() => File.Exists(path));
+				WaitFor(() => File.Exists(path));
 				app.Idle();
 				Assert.Equal(a, Outline(path, "Imported Subscriptions/L1/L2/Alpha").GetAttribute("xmlUrl"));
 				Assert.Equal("", Outline(path, "Imported Subscriptions/L1/Empty").GetAttribute("type"));

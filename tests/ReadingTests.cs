@@ -256,6 +256,7 @@ namespace Tests
 			{
 				app.Press(Keys.F1);
 				WaitForTab(app, "Help");
+				Assert.Equal(2, app.TabTitles.Length);
 				app.Menu("Help", "About");
 				WaitForTab(app, "About");
 				app.Menu("Help", "Visit Forums");

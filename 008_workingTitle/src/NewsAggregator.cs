@@ -719,20 +719,9 @@ namespace workingTitle
 					break;
 				}
 
-				case Keys.F1:
-					this.Help_Click(this, null);
-					break;
-
+				// F1, F4 and F5 are the menu's shortcuts, which act on the key press already
 				case Keys.F2:
 					this.titlesOnly_Click(this, null);
-					break;
-
-				case Keys.F4:
-					viewHtml_Click(this, null);
-					break;
-
-				case Keys.F5:
-					refreshHtml(null);
 					break;
 			}
 		}
