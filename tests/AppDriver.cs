@@ -169,6 +169,12 @@ namespace Tests
 			return found;
 		}
 
+		// The button with this text on a dialog.
+		public static Button Button(Control root, string text)
+		{
+			return root.Controls.Cast<Control>().Select(c => c is Button && c.Text == text ? (Button)c : Button(c, text)).FirstOrDefault(b => b != null);
+		}
+
 		// Waits for a message box, closes it and gives back its text.
 		public static string MessageBoxText()
 		{

@@ -32,12 +32,6 @@ namespace Tests
 			return t.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
-		// The button with this text on a dialog.
-		static Button Find(Control root, string text)
-		{
-			return root.Controls.Cast<Control>().Select(c => c is Button && c.Text == text ? (Button)c : Find(c, text)).FirstOrDefault(b => b != null);
-		}
-
 		// Types into the tree's label box and presses Enter.
 		static void Edit(AppDriver app, string text)
 		{
@@ -115,7 +109,7 @@ namespace Tests
 			OnUI(() =>
 			{
 				set(o);
-				Find(o, "OK").PerformClick();
+				Button(o, "OK").PerformClick();
 			});
 			app.Idle();
 		}
@@ -125,7 +119,7 @@ namespace Tests
 			Post(() =>
 			{
 				wizard.Controls.Find("txtUrl", true)[0].Text = url;
-				Find(wizard, "Next >").PerformClick();
+				Button(wizard, "Next >").PerformClick();
 			});
 		}
 
@@ -133,7 +127,7 @@ namespace Tests
 		static NewSubscription Wizard()
 		{
 			NewSubscription wizard = Dialog<NewSubscription>();
-			OnUI(() => Find(wizard, "Next >").PerformClick());
+			OnUI(() => Button(wizard, "Next >").PerformClick());
 			return wizard;
 		}
 
@@ -153,7 +147,7 @@ namespace Tests
 				Next(wizard, server.Root + "page");
 				Assert.Equal("This does not seem to be a valid RSS resource, please try again.", MessageBoxText());
 				Next(wizard, server.Root + "site");
-				OnUI(() => Find(wizard, "Finish").PerformClick());
+				OnUI(() => Button(wizard, "Finish").PerformClick());
 				WaitFor(() => app.Node("Beta") != null);
 				app.Idle();
 				Assert.Same(sites, app.Node("Beta").Parent);
@@ -201,17 +195,17 @@ namespace Tests
 				app.Menu("File", "New", "New Subscription");
 				NewSubscription wizard = Wizard();
 				Next(wizard, server.Root + "a.xml");
-				OnUI(() => Find(wizard, "Finish").PerformClick());
+				OnUI(() => Button(wizard, "Finish").PerformClick());
 				WaitFor(() => app.Node("Alpha") != null);
 				ContentTreeNode alpha = app.Node("Alpha");
 				app.TreeMenu(Folder(app, null, "News"), "Properties");
 				PropertiesFolder folder = Dialog<PropertiesFolder>();
 				Assert.Equal("News", OnUI(() => folder.lblTitle.Text));
-				OnUI(() => Find(folder, "OK").PerformClick());
+				OnUI(() => Button(folder, "OK").PerformClick());
 				app.TreeMenu(alpha, "Properties");
 				PropertiesRSS feed = Dialog<PropertiesRSS>();
 				Assert.Equal(new[] { "Alpha", "About Alpha", "http://site.example/", server.Root + "a.xml" }, OnUI(() => new[] { feed.lblTitle.Text, feed.lblDescription.Text, feed.lblHomepage.Text, feed.lblAddress.Text }));
-				OnUI(() => Find(feed, "OK").PerformClick());
+				OnUI(() => Button(feed, "OK").PerformClick());
 			}
 		}
 

@@ -46,18 +46,6 @@ namespace Tests
 			return (ISubsHarmonizer)XmlRpcProxyGen.Create(typeof(ISubsHarmonizer));
 		}
 
-		static void Click(Control root, string text)
-		{
-			foreach (Control c in root.Controls)
-			{
-				if (c is Button && c.Text == text)
-				{
-					((Button)c).PerformClick();
-				}
-				Click(c, text);
-			}
-		}
-
 		static string Html(AxSHDocVw.AxWebBrowser browser)
 		{
 			return ((mshtml.IHTMLDocument2)browser.Document).body.innerHTML;
@@ -73,14 +61,14 @@ namespace Tests
 				string sample = AppDriver.OnUI(() =>
 				{
 					((RadioButton)wizard.Controls.Find("radioSelect3", true)[0]).Checked = true;
-					Click(wizard, "Next >");
+					AppDriver.Button(wizard, "Next >").PerformClick();
 					wizard.Controls.Find("txtWeblogSearch", true)[0].Text = "mono";
 					((Button)wizard.Controls.Find("btnSearchFeedster", true)[0]).PerformClick();
 					return Html(((workingTitle.WebBrowser)typeof(NewSubscription).GetField("webBrowser1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).axWebBrowser1);
 				});
 				Assert.Contains("Mono news", sample);
-				AppDriver.OnUI(() => Click(wizard, "Next >"));
-				AppDriver.OnUI(() => Click(wizard, "Finish"));
+				AppDriver.OnUI(() => AppDriver.Button(wizard, "Next >").PerformClick());
+				AppDriver.OnUI(() => AppDriver.Button(wizard, "Finish").PerformClick());
 				AppDriver.WaitFor(() => app.Node("Feedster search: mono") != null);
 				app.Idle();
 				Assert.Equal(1, app.Node("Feedster search: mono").totalUnread);
