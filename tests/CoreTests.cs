@@ -137,6 +137,9 @@ namespace Tests
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(Utils.TidyXMLString2String(broken));
 			Assert.Equal("News", doc.SelectSingleNode("/rss/channel/title").InnerText);
+			// tidy keeps long lines whole
+			string title = new string('t', 100);
+			Assert.Contains("<title>" + title + "</title>", Utils.TidyXMLString2String("<rss><title>" + title + "</title></rss>"));
 			Assert.NotNull(doc.SelectSingleNode("/rss/channel/item/title"));
 
 			string file = Path.GetTempFileName();
@@ -155,9 +158,9 @@ namespace Tests
 		[Fact]
 		public void TextHelpers()
 		{
-			Assert.Equal("Hello world", Utils.HTML2Text("<p>Hello&nbsp;world</p>"));
+			Assert.Equal("Hello bold world", Utils.HTML2Text("<p>Hello <b>bold</b>&nbsp;world</p>"));
 			Assert.Equal("Hello&nbsp;world", Utils.StripHTML("<p>Hello&nbsp;world</p>"));
-			Assert.Null(Utils.StripHTML("<br>"));
+			Assert.Equal("plain text", Utils.StripHTML("plain text"));
 			string[] grown = (string[])Utils.ReDimension(new[] { "a" }, 2);
 			Assert.Equal(new[] { "a", null }, grown);
 		}

@@ -111,6 +111,8 @@ namespace Tests
 				set(o);
 				Button(o, "OK").PerformClick();
 			});
+			// the dialog is hidden once its loop has ended, and the settings are stored right after
+			WaitFor(() => !o.Visible);
 			app.Idle();
 		}
 
@@ -153,6 +155,17 @@ namespace Tests
 				Assert.Same(sites, app.Node("Beta").Parent);
 				Assert.Single(Records("Items"));
 				Assert.Contains("Text of b1", app.ContentText);
+
+				// after a feed's menu, File > New > New Folder adds a top folder; after a deleted folder's, the wizard adds at the top
+				app.TreeMenu(app.Node("Beta"), "Mark All as Read");
+				Assert.Null(Folder(app, null, "Top").Parent);
+				app.TreeMenu(sites, "Delete");
+				app.Menu("File", "New", "New Subscription");
+				wizard = Wizard();
+				Next(wizard, server.Root + "a.xml");
+				OnUI(() => Button(wizard, "Finish").PerformClick());
+				WaitFor(() => app.Node("Alpha") != null);
+				Assert.Null(app.Node("Alpha").Parent);
 			}
 		}
 
@@ -167,7 +180,11 @@ namespace Tests
 					ContentTreeNode inner = Folder(app, work, "Old");
 					app.TreeMenu(inner, "Rename");
 					Edit(app, "Inner");
-					Subscribe(app, server.Root + "a.xml", "Alpha");
+					ContentTreeNode alpha = Subscribe(app, server.Root + "a.xml", "Alpha");
+					// an edit started by a click offers the bare title
+					OnUI(() => alpha.BeginEdit());
+					Assert.Equal("Alpha", OnUI(() => ((TextBox)Get(app.Tree, typeof(TreeView), "edit_text_box")).Text));
+					Edit(app, "Alpha");
 					app.Select(work);
 					app.TreeMenu(Subscribe(app, server.Root + "b.xml", "Beta"), "Delete");
 					app.Idle();
@@ -179,6 +196,9 @@ namespace Tests
 					Assert.Same(app.Node("Work"), app.Node("Inner").Parent);
 					Assert.Same(app.Node("Inner"), app.Node("Alpha").Parent);
 					Assert.Equal(1, app.Tree.Nodes.Count);
+					// the feed's own title, stored when it was first read, heads its items
+					app.Select(app.Node("Alpha"));
+					Assert.Contains(">Alpha</a>", app.ContentText);
 					app.TreeMenu(app.Node("Work"), "Delete");
 					app.Idle();
 					Assert.Equal(0, app.Tree.Nodes.Count + Records("Tree").Count + Records("Subscriptions").Count + Records("Items").Count);
@@ -270,7 +290,11 @@ namespace Tests
 		[Fact]
 		public void EnclosuresOfStoredItemsAreDownloadedByTheTimerAndShownInATab()
 		{
-			string dir = Helpers.TempDir();
+			string dir = Path.Combine(Dir, "downloads");
+			if (Directory.Exists(dir))
+			{
+				Directory.Delete(dir, true);
+			}
 			using (FeedServer server = Server())
 			using (AppDriver app = AppDriver.Start())
 			{
@@ -279,14 +303,13 @@ namespace Tests
 				Options(app, o =>
 				{
 					o.checkDownload.Checked = true;
-					o.tbDir.Text = dir;
 				});
 				Subscribe(app, server.Root + "e.xml", "Casts");
 				OnUI(() => Invoke(app.Form, "m_encTimer_Elapsed", null, null));
 				WaitFor(() => (bool)((Record)Records("Items")[0]).Values["enclosureDownloaded"]);
 				Assert.Equal("tune", File.ReadAllText(Path.Combine(dir, "c1.mp3")));
 				app.Menu("View", "Enclosures");
-				WaitFor(() => app.TabTitles.Contains(dir));
+				WaitFor(() => app.TabTitles.Any(t => t.EndsWith("downloads")));
 			}
 		}
 
@@ -424,7 +447,7 @@ namespace Tests
 
 		static string NoGuid(params string[] items)
 		{
-			return Feed("Plain").Replace("</channel>", string.Concat(items.Select(i => i.Split(' ')).Select(p => "<item><title>" + p[0] + "</title><link>http://site.example/" + p[1] + "</link><description>" + p[2] + "</description></item>")) + "</channel>");
+			return Feed("Plain").Replace("</channel>", string.Concat(items.Select(i => i.Split(' ')).Select(p => "<item><title>" + p[0] + "</title>" + (p[1] == "-" ? "" : "<link>http://site.example/" + p[1] + "</link>") + (p[2] == "-" ? "" : "<description>" + p[2] + "</description>") + "</item>")) + "</channel>");
 		}
 
 		[Fact]
@@ -435,10 +458,11 @@ namespace Tests
 			{
 				server.Pages["/n.xml"] = NoGuid("t1 l1 d1");
 				Subscribe(app, server.Root + "n.xml", "Plain");
-				server.Pages["/n.xml"] = NoGuid("t1 l1 d1", "t1 l2 d2", "t3 l1 d3", "t4 l4 d1", "t5 l5 d5");
+				// a field the item lacks is not compared
+				server.Pages["/n.xml"] = NoGuid("t1 l1 d1", "t1 l2 d2", "t3 l1 d3", "t4 l4 d1", "t5 l5 d5", "t6 - d6", "t7 - -");
 				app.Menu("Tools", "Refresh Subscriptions");
 				app.Idle();
-				Assert.Equal(new[] { "t1", "t5" }, Records("Items").Cast<Record>().Select(r => (string)r.Values["title"]).OrderBy(t => t));
+				Assert.Equal(new[] { "t1", "t5", "t6", "t7" }, Records("Items").Cast<Record>().Select(r => (string)r.Values["title"]).OrderBy(t => t));
 			}
 		}
 
@@ -450,7 +474,7 @@ namespace Tests
 			{
 				string a = server.Root + "a.xml";
 				app.Menu("File", "Import Subscriptions (opml)");
-				FileDialog(Write("<opml><body><outline text='L1'><outline text='L2'><outline title='Alpha' xmlurl='" + a + "'/></outline><outline text='Empty'/><outline text='Link' type='link'/></outline></body></opml>"));
+				FileDialog(Write("<opml><body><outline text='L1'><outline text='Küste'><outline title='Alpha' xmlurl='" + a + "'/></outline><outline text='Empty'/><outline text='Link' type='link'/></outline></body></opml>"));
 				WaitFor(() => app.Node("Alpha") != null);
 				app.Idle();
 				string path = Path.Combine(Helpers.TempDir(), "out.opml");
@@ -458,7 +482,7 @@ namespace Tests
 				FileDialog(path);
 				WaitFor(() => File.Exists(path));
 				app.Idle();
-				Assert.Equal(a, Outline(path, "Imported Subscriptions/L1/L2/Alpha").GetAttribute("xmlUrl"));
+				Assert.Equal(a, Outline(path, "Imported Subscriptions/L1/Küste/Alpha").GetAttribute("xmlUrl"));
 				Assert.Equal("", Outline(path, "Imported Subscriptions/L1/Empty").GetAttribute("type"));
 				Assert.Null(Outline(path, "Imported Subscriptions/L1/Link"));
 			}

@@ -10,6 +10,7 @@ namespace Tests
 		const string Rss = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <rss version=""2.0"" xmlns:dc=""http://purl.org/dc/elements/1.1/"" xmlns:content=""http://purl.org/rss/1.0/modules/content/"">
 <channel><title>Local News</title><link>http://news.example/</link><description>All of it</description>
+<image><url>http://news.example/logo.png</url><title>News logo</title><link>http://news.example/logo</link></image>
 <item><title>First</title><link>http://news.example/1</link><guid>http://news.example/1</guid><dc:date>2024-01-02T10:00:00Z</dc:date>
 <content:encoded><![CDATA[<p>Full story</p>]]></content:encoded><enclosure url=""http://news.example/a.mp3"" length=""10"" type=""audio/mpeg""/>
 <comments>http://news.example/1#c</comments><source url=""http://other.example/rss"">Other</source></item>
@@ -30,7 +31,8 @@ namespace Tests
 				RSSFile rss = new RSSFile();
 				Assert.True(rss.Load(server.Root + "feed.xml"));
 				Assert.Equal("2.0", rss.version);
-				Assert.Equal("Local News", rss.channel.title);
+				Assert.Equal("Local News http://news.example/", rss.channel.title + " " + rss.channel.link);
+				Assert.Equal("News logo http://news.example/logo.png", rss.channel.image.title + " " + rss.channel.image.url);
 				Assert.Equal(2, rss.channel.items.Length);
 				Item first = rss.channel.items[0];
 				Assert.Equal("2024-01-02T10:00:00Z", first.pubDate);

@@ -80,7 +80,10 @@ namespace Tests
 			using (FeedServer server = new FeedServer())
 			using (AppDriver app = AppDriver.Start())
 			{
-				ContentTreeNode node = Feed(app, server, "Alpha", "a1", "a2", "a3");
+				Serve(server, "Alpha", "a1", "a2", "a3");
+				// a guid that is no URL leaves the link in the address box
+				server.Pages["/Alpha"] = server.Pages["/Alpha"].Replace("<guid>" + server.Root + "a3", "<guid>g-a3");
+				ContentTreeNode node = ProgramTests.Subscribe(app, server.Root + "Alpha", "Alpha");
 				app.Select(node);
 				Read(app, "a3");
 				Assert.Equal("Alpha (2)", node.Text);
@@ -181,8 +184,7 @@ namespace Tests
 				AppDriver.OnUI(() => editor.DialogResult = DialogResult.OK);
 
 				ItemMenu(app, "Subscribe to Beta");
-				app.Menu("Tools", "Refresh Subscriptions");
-				AppDriver.WaitFor(() => app.Tree.Nodes.Cast<ContentTreeNode>().Last().totalUnread == 1);
+				AppDriver.WaitFor(() => app.Node("Beta")?.totalUnread == 1);
 			}
 		}
 
@@ -205,6 +207,11 @@ namespace Tests
 				OnClick(AppDriver.OnUI(() => box.Parent.Controls.OfType<CheckBox>().Last()));
 				WaitForTab(app, "a1");
 				int tabs = app.TabTitles.Length;
+				// R typed into the address box is no refresh key
+				AppDriver.OnUI(() => app.Form.ActiveControl = box);
+				app.Press(Keys.R);
+				Assert.Equal("a1", AppDriver.OnUI(() => app.Tabs.SelectedTab.Text));
+				AppDriver.OnUI(() => app.Form.ActiveControl = app.Tree);
 
 				// a link in a page opens in its own tab, which keeps its history
 				AppDriver.OnUI(() =>
@@ -285,6 +292,31 @@ namespace Tests
 
 		// A folder counts the unread items of every feed below it, nested folders included; reading and
 		// marking read update every folder above.
+		[Fact]
+		public void TheBrowserZoomsAndBindsItsEventsToAPageItLoads()
+		{
+			using (FeedServer server = new FeedServer())
+			{
+				server.Pages["/p"] = "<html><body><p>plain</p></body></html>";
+				workingTitle.WebBrowser browser = null;
+				string events = "";
+				object zoom = AppDriver.OnUI(() =>
+				{
+					SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+					browser = new workingTitle.WebBrowser(null, false);
+					browser.HtmlEvent += (o, e) => events += e.Event.type + " ";
+					browser.ChangeFontSize(4);
+					object none = null, level = null;
+					browser.axWebBrowser1.ExecWB(SHDocVw.OLECMDID.OLECMDID_ZOOM, SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER, ref none, ref level);
+					browser.LoadUrl(server.Root + "p");
+					return level;
+				});
+				AppDriver.WaitFor(() => ((mshtml.IHTMLDocument2)browser.axWebBrowser1.Document).body.innerHTML.Contains("plain"));
+				AppDriver.OnUI(() => AppDriver.Invoke(browser.axWebBrowser1, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0)));
+				Assert.Equal(new[] { "4", "click " }, new[] { zoom.ToString(), events });
+			}
+		}
+
 		[Fact]
 		public void FolderCountsAreTheTotalOfTheirFeeds()
 		{

@@ -94,7 +94,8 @@ namespace workingTitle
 			try
 			{
 				int i;
-				foreach(rssSubscription sub in subscriptions.subscriptions)
+				// a copy, since the window's thread may add subscriptions during the run
+				foreach(rssSubscription sub in subscriptions.subscriptions.ToArray())
 				{
 					i = ProcessSubscription(sub,null,false,null);
 					// A result of -1 marks a feed that failed to load and adds nothing; results 3,
@@ -154,9 +155,8 @@ namespace workingTitle
 				//update channel title
 				sub.m_channel.title = file.channel.title;
 				sub.m_channel.link = file.channel.link;
+				sub.m_channel.description = file.channel.description;
 	
-				// Only the link is written to the database; the title is kept on the in-memory
-				// channel and the tree node.
 				table = dbUtils.Database.GetTable("Subscriptions");
 				query = new Query(table);
 				query.OperationType = OpType.Select;
@@ -166,7 +166,9 @@ namespace workingTitle
 				{
 					record =(Record) results[0];
 					values = new ListDictionary();
+					values.Add("title",file.channel.title);
 					values.Add("link",file.channel.link);
+					values.Add("description",file.channel.description);
 					table.UpdateRecord(record,values);
 				}
 
@@ -265,12 +267,10 @@ namespace workingTitle
 				else
 				{
 					// Without a guid, a match on title OR link OR description in any subscription
-					// counts as a duplicate.
-					query.AddExpression("title",OpCode.Equals,item.title);
-					query.AddLogicOperator(LogicCode.Or);
-					query.AddExpression("link",OpCode.Equals,item.link);
-					query.AddLogicOperator(LogicCode.Or);
-					query.AddExpression("description",OpCode.Equals,item.description);
+					// counts as a duplicate; a field the item lacks is not compared.
+					if (item.title != null) { query.AddExpression("title",OpCode.Equals,item.title); }
+					if (item.link != null) { query.AddLogicOperator(LogicCode.Or); query.AddExpression("link",OpCode.Equals,item.link); }
+					if (item.description != null) { query.AddLogicOperator(LogicCode.Or); query.AddExpression("description",OpCode.Equals,item.description); }
 					results = query.Run();
 					if (results.Count == 0) {
 						newItemCount++; 

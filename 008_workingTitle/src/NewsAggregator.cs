@@ -728,7 +728,9 @@ namespace workingTitle
 
 		protected override void  OnKeyUp(KeyEventArgs e)
 		{
-			ProcessKey(((Keys)e.KeyCode));
+			// keys typed into a text box (the address and search boxes, a label edit) stay there
+			if (!(ActiveControl is TextBoxBase || ActiveControl is ComboBox))
+				ProcessKey(((Keys)e.KeyCode));
 			base.OnKeyUp(e);
 		}
 
@@ -1443,7 +1445,7 @@ namespace workingTitle
 		{
 			m_treeView.SelectedNode = m_contextNode;
 			m_treeView.BeginUpdate();
-			FolderTreeNode node = m_treeView.createNewFolder2((FolderTreeNode)m_treeView.SelectedNode);
+			FolderTreeNode node = m_treeView.createNewFolder2(m_treeView.SelectedNode as FolderTreeNode);
 			m_treeView.EndUpdate();
 			if (node != null)
 			{
@@ -1474,6 +1476,7 @@ namespace workingTitle
 				}
 			}
 			m_treeView.EndUpdate();
+			m_contextNode = null;
 			Console.WriteLine("Delete Folder End...");
 		}
 
@@ -1824,7 +1827,7 @@ namespace workingTitle
 					{
 						_comboBox.Text = (string) r.Values["link"];
 					}
-					if (r.Values["guid"] != null)
+					if (r.Values["guid"] != null && r.Values["guid"].ToString().StartsWith("http://"))
 					{
 						_comboBox.Text = (string) r.Values["guid"];
 					}
@@ -1950,10 +1953,10 @@ namespace workingTitle
 		{
 			try
 			{
-				XmlTextWriter xml = new XmlTextWriter(path, Encoding.ASCII);
+				XmlTextWriter xml = new XmlTextWriter(path, Encoding.UTF8);
 				xml.Formatting = Formatting.Indented;
 				
-				xml.WriteProcessingInstruction("xml","version='1.0' encoding='ISO-8859-1'");
+				xml.WriteProcessingInstruction("xml","version='1.0' encoding='UTF-8'");
 				
 				//<opml version="1.1">
 				xml.WriteStartElement("opml");
@@ -2542,6 +2545,7 @@ namespace workingTitle
 				table.InsertRecord(dictAdd);
 				
 				_settings.sEnclosureDownloadFolder = app_path + "\\downloads";
+				Directory.CreateDirectory(_settings.sEnclosureDownloadFolder);
 				_settings.iContentTimer = 3;
 				_settings.bEnclosuresEnabled = false;
 				_settings.bProxyUseInternetExplorerSettings = false;
@@ -3060,13 +3064,14 @@ namespace workingTitle
 		private void CheckProductVersion(bool messages)
 		{
 			WaitCallback callback = new WaitCallback(DownloadNewVersion);
-			ThreadPool.QueueUserWorkItem(callback, messages);
+			// the service object is made here, so that System.Web is not first loaded by two threads at once
+			ThreadPool.QueueUserWorkItem(callback, new object[] { messages, new ZoopServices() });
 		}
 
 		private void DownloadNewVersion(object o)
 		{
-			bool mess = (bool) o;
-			ZoopServices zoop = new ZoopServices();
+			bool mess = (bool) ((object[]) o)[0];
+			ZoopServices zoop = (ZoopServices) ((object[]) o)[1];
 			try
 			{
 				DataSet data = zoop.CheckVersion(Application.ProductVersion);
@@ -3275,7 +3280,9 @@ namespace workingTitle
 				query.AddExpression("id", OpCode.Equals, Int32.Parse(context_div.id));
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
-				AddSubscription((string)r.Values["title"], (string)r.Values["sourceUrl"], null);
+				ContentTreeNode newNode = AddSubscription((string)r.Values["title"], (string)r.Values["sourceUrl"], null);
+				newNode.Tag = r.Values["sourceUrl"];
+				ThreadPool.QueueUserWorkItem(new WaitCallback(AddSubscriptionFromUrl), newNode);
 			}
 
 		}

@@ -245,6 +245,21 @@ namespace workingTitle
 			return null;
 		}
 
+		// an edit, however started, offers the bare title, as the menu's Rename does; Mono has filled its label box already
+		protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
+		{
+			e.Node.Text = ((ContentTreeNode)e.Node).title;
+			foreach (Control box in Controls)
+			{
+				if (box is TextBox)
+				{
+					box.Text = e.Node.Text;
+					((TextBox)box).SelectAll();
+				}
+			}
+			base.OnBeforeLabelEdit(e);
+		}
+
 		protected override void OnAfterLabelEdit(NodeLabelEditEventArgs e)
 		{
 			base.OnAfterLabelEdit(e);

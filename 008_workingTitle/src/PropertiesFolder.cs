@@ -44,6 +44,7 @@ namespace workingTitle
 			// lblTitle
 			this.lblTitle.Location = new System.Drawing.Point(80, 16);
 			this.lblTitle.Name = "lblTitle";
+			this.lblTitle.UseMnemonic = false;
 			this.lblTitle.Size = new System.Drawing.Size(200, 32);
 			// btnOK
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;

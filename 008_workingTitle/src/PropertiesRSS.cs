@@ -56,6 +56,7 @@ namespace workingTitle
 			// lblTitle
 			this.lblTitle.Location = new System.Drawing.Point(96, 16);
 			this.lblTitle.Name = "lblTitle";
+			this.lblTitle.UseMnemonic = false;
 			this.lblTitle.Size = new System.Drawing.Size(288, 32);
 			// label2
 			this.label2.Location = new System.Drawing.Point(8, 56);
@@ -64,6 +65,7 @@ namespace workingTitle
 			// lblDescription
 			this.lblDescription.Location = new System.Drawing.Point(96, 56);
 			this.lblDescription.Name = "lblDescription";
+			this.lblDescription.UseMnemonic = false;
 			this.lblDescription.Size = new System.Drawing.Size(288, 64);
 			// label3
 			this.label3.Location = new System.Drawing.Point(8, 128);
@@ -72,6 +74,7 @@ namespace workingTitle
 			// lblHomepage
 			this.lblHomepage.Location = new System.Drawing.Point(96, 128);
 			this.lblHomepage.Name = "lblHomepage";
+			this.lblHomepage.UseMnemonic = false;
 			this.lblHomepage.Size = new System.Drawing.Size(288, 16);
 			this.lblHomepage.TabIndex = 1;
 			// label4
@@ -81,6 +84,7 @@ namespace workingTitle
 			// lblAddress
 			this.lblAddress.Location = new System.Drawing.Point(96, 152);
 			this.lblAddress.Name = "lblAddress";
+			this.lblAddress.UseMnemonic = false;
 			this.lblAddress.Size = new System.Drawing.Size(288, 16);
 			this.lblAddress.TabIndex = 2;
 			// btnOK

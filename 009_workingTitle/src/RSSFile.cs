@@ -571,6 +571,7 @@ namespace workingTitle
 									break;
 
 								case(@"image"):
+									ProcessImage();
 									break;
 
 								case(@"item"):

@@ -80,15 +80,10 @@ namespace workingTitle {
 					}
 				}
 				else {
-					if (!InsideText) {
-						if (x.ToString() == ">") InsideTag = true;
-					}
-					else {
-						return sb.ToString();
-					}
+					if (x.ToString() == ">") InsideTag = true;
 				}
 			}
-			return null;
+			return sb.ToString();
 		}
 
 		public static string HTML2Text(string html) {
@@ -106,15 +101,10 @@ namespace workingTitle {
 					}
 				}
 				else {
-					if (!InsideText) {
-						if (x.ToString() == ">") InsideTag = true;
-					}
-					else {
-						return RemoveTextFormatting(sb.ToString());
-					}
+					if (x.ToString() == ">") InsideTag = true;
 				}
 			}
-			return null;
+			return RemoveTextFormatting(sb.ToString());
 		}
 
 		public static string RemoveTextFormatting(string text) {

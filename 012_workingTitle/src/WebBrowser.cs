@@ -358,7 +358,7 @@ namespace workingTitle
 		{
 			object nothing=null;
 			object o=size;
-			axWebBrowser1.ExecWB(SHDocVw.OLECMDID.OLECMDID_ZOOM,SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER,ref nothing,ref o);
+			axWebBrowser1.ExecWB(SHDocVw.OLECMDID.OLECMDID_ZOOM,SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER,ref o,ref nothing);
 		}
 		/// <summary>
 		/// Maximum follows the body's rendered height, and the step sizes follow the screen height
@@ -431,12 +431,13 @@ namespace workingTitle
 		public void LoadUrl(string url)
 		{
 			object ob=System.Reflection.Missing.Value;
+			object old=axWebBrowser1.Document;
 			axWebBrowser1.Navigate(url,ref ob,ref ob,ref ob,ref ob);
 			IHTMLDocument2 doc=(IHTMLDocument2)axWebBrowser1.Document;	
 			object o = null;
 			while (o == null)
 			{
-				if(doc != null)
+				if(doc != null && doc != old)
 				{
 					o=(IHTMLElement)doc.body;					
 				}

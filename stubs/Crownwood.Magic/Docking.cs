@@ -171,12 +171,17 @@ namespace Crownwood.Magic.Docking
 						Content c = Contents.Find(x => x.Title == r.GetAttribute("Title"));
 						if (c != null)
 						{
-							c.Width = XmlConvert.ToInt32(r.GetAttribute("Width"));
+							int width = c.Width = XmlConvert.ToInt32(r.GetAttribute("Width"));
 							if (c.Host != null)
 							{
 								c.Host.Width = c.Width;
 							}
 							SetShown(c, XmlConvert.ToBoolean(r.GetAttribute("Visible")));
+							// a form scales its controls as it loads (AutoScale): the saved width is put back once it is shown
+							if (container is Form)
+							{
+								((Form)container).Shown += delegate { if (c.Host != null) c.Host.Width = width; };
+							}
 						}
 					}
 					else if (r.NodeType == XmlNodeType.Element && r.Name == "CustomConfig" && !r.IsEmptyElement && LoadCustomConfig != null)

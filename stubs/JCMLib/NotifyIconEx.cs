@@ -48,6 +48,12 @@ namespace JCMLib
 		// the program shows it from the aggregator's worker: the balloon, a window, is made on the thread that made the icon
 		readonly SynchronizationContext owner = SynchronizationContext.Current ?? new SynchronizationContext();
 
+		// the program leaves its icon to the finalizer, which cannot take it off the tray: take it away on exit
+		public NotifyIconEx()
+		{
+			Application.ApplicationExit += delegate { icon.Dispose(); };
+		}
+
 		public void ShowBalloon(string title, string text, NotifyInfoFlags type, int timeout)
 		{
 			// the Windows shell keeps a balloon up for at least ten seconds, whatever the timeout asked
