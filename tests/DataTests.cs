@@ -64,9 +64,13 @@ namespace Tests
 			Form form = null;
 			WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)) != null);
 			object dialog = Get(form, form.GetType(), "owner");
-			// let the view settle, as a user does: Mono's dialog hangs if closed while it draws thumbnails
+			// Mono's dialog hangs if closed while it draws a thumbnail: let it draw no more and finish the one it draws
 			Thread.Sleep(300);
 			object view = Get(dialog, typeof(FileDialog), "mwfFileView"), thumbs = Get(view, view.GetType(), "thumbCreator");
+			if (thumbs != null)
+			{
+				thumbs.GetType().GetField("thumbnailDelegate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(thumbs, null);
+			}
 			lock (thumbs == null ? new object() : Get(thumbs, thumbs.GetType(), "lockobject"))
 			{
 			}
