@@ -137,10 +137,10 @@ namespace Tests
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(Utils.TidyXMLString2String(broken));
 			Assert.Equal("News", doc.SelectSingleNode("/rss/channel/title").InnerText);
+			Assert.NotNull(doc.SelectSingleNode("/rss/channel/item/title"));
 			// tidy keeps long lines whole
 			string title = new string('t', 100);
 			Assert.Contains("<title>" + title + "</title>", Utils.TidyXMLString2String("<rss><title>" + title + "</title></rss>"));
-			Assert.NotNull(doc.SelectSingleNode("/rss/channel/item/title"));
 
 			string file = Path.GetTempFileName();
 			File.WriteAllText(file, broken);

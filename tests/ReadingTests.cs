@@ -290,8 +290,6 @@ namespace Tests
 			}
 		}
 
-		// A folder counts the unread items of every feed below it, nested folders included; reading and
-		// marking read update every folder above.
 		[Fact]
 		public void TheBrowserZoomsAndBindsItsEventsToAPageItLoads()
 		{
@@ -317,6 +315,8 @@ namespace Tests
 			}
 		}
 
+		// A folder counts the unread items of every feed below it, nested folders included; reading and
+		// marking read update every folder above.
 		[Fact]
 		public void FolderCountsAreTheTotalOfTheirFeeds()
 		{

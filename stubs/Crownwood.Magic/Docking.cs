@@ -171,7 +171,7 @@ namespace Crownwood.Magic.Docking
 						Content c = Contents.Find(x => x.Title == r.GetAttribute("Title"));
 						if (c != null)
 						{
-							int width = c.Width = XmlConvert.ToInt32(r.GetAttribute("Width"));
+							c.Width = XmlConvert.ToInt32(r.GetAttribute("Width"));
 							if (c.Host != null)
 							{
 								c.Host.Width = c.Width;
@@ -180,7 +180,7 @@ namespace Crownwood.Magic.Docking
 							// a form scales its controls as it loads (AutoScale): the saved width is put back once it is shown
 							if (container is Form)
 							{
-								((Form)container).Shown += delegate { if (c.Host != null) c.Host.Width = width; };
+								((Form)container).Shown += delegate { if (c.Host != null) c.Host.Width = c.Width; };
 							}
 						}
 					}
