@@ -50,9 +50,22 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LoadRecordsTellsAFirstRunByTheMissingSubscriptions()
+		public void LoadRecordsTellsAFirstRunByTheMissingSubscriptionsAndStartsAnUnreadableTableAfresh()
 		{
-			Assert.False(Helpers.NewDatabase().LoadRecords(Helpers.TempDir() + "/"));
+			string dir = Helpers.TempDir() + "/";
+			File.WriteAllText(dir + "Items.bin", "not records");
+			Database db = Helpers.NewDatabase();
+			Assert.False(db.LoadRecords(dir));
+			Helpers.Insert(db.GetTable("Items"), "id", 1, "title", "t1");
+			Assert.Single(db.GetTable("Items").GetRecords());
+			File.Delete(dir + "Items.bin");
+		}
+
+		[Fact]
+		public void TheSqlHelpersLetAFailureReachTheCaller()
+		{
+			// there is no SQL Server here, so the stored procedure fails
+			Assert.ThrowsAny<Exception>(() => dbUtils.RunSp("sp_markRssItemRead", new System.Data.SqlClient.SqlParameter[0]));
 		}
 
 		[Fact]
@@ -61,6 +74,12 @@ namespace Tests
 			Table items = TwoItems();
 			Assert.Single(Run(items, "title", "t1", LogicCode.And, "link", "l1"));
 			Assert.Empty(Run(items, "title", "t1", LogicCode.And, "link", "l2"));
+			// items read last first leave the index of the read column out of id order
+			Helpers.Insert(items, "id", 3, "subId", 2, "title", "t3", "link", "l3");
+			Run(items, "read", true);
+			foreach (int id in new[] { 2, 1, 3 })
+				items.UpdateRecord((Record)Run(items, "id", id)[0], new System.Collections.Specialized.ListDictionary { { "read", true } });
+			Assert.Equal(2, Run(items, "read", true, LogicCode.And, "subId", 1).Count);
 		}
 
 		[Fact]
@@ -149,10 +168,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void DiffTextFilesCountsTheChangedLines()
+		public void DiffTextFilesMarksTheChangedLines()
 		{
-			Assert.Equal("1", Utils.DiffTextFiles("a\nb\nc", "a\nx\nc"));
-			Assert.Equal("0", Utils.DiffTextFiles("a\nb", "a\nb"));
+			Assert.Equal("<span class='changed'>b</span>", Utils.DiffTextFiles("a\nb\nc", "a\nx\nc"));
+			Assert.Equal("", Utils.DiffTextFiles("a\nb", "a\nb"));
 		}
 
 		[Fact]

@@ -302,8 +302,9 @@ namespace Tests
 			using (FeedServer server = Server())
 			using (AppDriver app = AppDriver.Start())
 			{
-				server.Pages["/e.xml"] = Feed("Casts", "c1").Replace("</item>", "<enclosure url=\"" + server.Root + "c1.mp3\" length=\"4\" type=\"audio/mpeg\"/></item>");
-				server.Pages["/c1.mp3"] = "tune";
+				// the file is named from the address's last segment, whichever separator ends the one before
+				server.Pages["/e.xml"] = Feed("Casts", "c1").Replace("</item>", "<enclosure url=\"" + server.Root + "casts\\c1.mp3\" length=\"4\" type=\"audio/mpeg\"/></item>");
+				server.Pages["/casts/c1.mp3"] = "tune";
 				Options(app, o =>
 				{
 					o.checkDownload.Checked = true;

@@ -66,11 +66,13 @@ namespace Tests
 			using (FeedServer server = new FeedServer())
 			using (AppDriver app = AppDriver.Start())
 			{
-				server.Pages["/a.xml"] = Feed("Alpha", "a1", "a2");
+				// a description keeps its markup, but not its script
+				server.Pages["/a.xml"] = Feed("Alpha", "a1", "a2").Replace("Text of a2", "&lt;b&gt;Text&lt;/b&gt; of a2&lt;script&gt;count()&lt;/script&gt;");
 				ContentTreeNode node = Subscribe(app, server.Root + "a.xml", "Alpha");
 				app.Select(node);
 				Assert.Contains("a1", app.ContentText);
-				Assert.Contains("Text of a2", app.ContentText);
+				Assert.Contains("<b>Text</b> of a2", app.ContentText);
+				Assert.DoesNotContain("count()", app.ContentText);
 				Assert.Equal("Alpha", app.TabTitles[0]);
 				Assert.Equal("Alpha | 2 unread items.", AppDriver.OnUI(() => app.Field<StatusBar>("_statusBar").Panels[0].Text));
 			}

@@ -85,6 +85,8 @@ namespace Tests
 				server.Pages["/Alpha"] = server.Pages["/Alpha"].Replace("<guid>" + server.Root + "a3", "<guid>g-a3");
 				ContentTreeNode node = ProgramTests.Subscribe(app, server.Root + "Alpha", "Alpha");
 				app.Select(node);
+				// the wheel before any item is selected selects none
+				AppDriver.OnUI(() => AppDriver.Invoke(app.Content, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 10, 10, -120)));
 				Read(app, "a3");
 				Assert.Equal("Alpha (2)", node.Text);
 				Assert.Equal(server.Root + "a3", Address(app));
@@ -240,6 +242,19 @@ namespace Tests
 				OnClick(close);
 				Assert.Equal(tabs - 1, app.TabTitles.Length);
 
+				// with external links on, a page that is no web address opens in a tab
+				string local = Path.Combine(Helpers.TempDir(), "local.html");
+				File.WriteAllText(local, Page("local"));
+				Settings settings = app.Field<Settings>("_settings");
+				settings.bExternalLinks = true;
+				app.SetField("_settings", settings);
+				AppDriver.OnUI(() => box.Text = local);
+				AppDriver.OnUI(() => AppDriver.Invoke(box, "OnKeyDown", new KeyEventArgs(Keys.Enter)));
+				WaitForTab(app, "local");
+				settings.bExternalLinks = false;
+				app.SetField("_settings", settings);
+				AppDriver.OnUI(() => app.Tabs.SelectedIndex = 0);
+
 				// R and F5 redraw the content tab with the items a refresh stored
 				string[] items = { "a1" };
 				foreach ((Keys key, string item) in new[] { (Keys.R, "a2"), (Keys.F5, "a3") })
@@ -295,7 +310,7 @@ namespace Tests
 		{
 			using (FeedServer server = new FeedServer())
 			{
-				server.Pages["/p"] = "<html><body><p>plain</p></body></html>";
+				server.Pages["/p"] = "<html><body><div><p id='x'>plain</p></div></body></html>";
 				workingTitle.WebBrowser browser = null;
 				string events = "";
 				object zoom = AppDriver.OnUI(() =>
@@ -312,6 +327,10 @@ namespace Tests
 				AppDriver.WaitFor(() => ((mshtml.IHTMLDocument2)browser.axWebBrowser1.Document).body.innerHTML.Contains("plain"));
 				AppDriver.OnUI(() => AppDriver.Invoke(browser.axWebBrowser1, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0)));
 				Assert.Equal(new[] { "4", "click " }, new[] { zoom.ToString(), events });
+				// the DIV that holds an element, which may lie right in the body; the body has none
+				mshtml.IHTMLDocument2 doc = (mshtml.IHTMLDocument2)browser.axWebBrowser1.Document;
+				Assert.Equal("DIV", DhtmlUtils.FindOwner(((mshtml.IHTMLDocument3)doc).getElementById("x")).tagName);
+				Assert.Null(DhtmlUtils.FindOwner(doc.body));
 			}
 		}
 
@@ -326,18 +345,21 @@ namespace Tests
 				Serve(server, "Alpha", "a1", "a2");
 				Serve(server, "Beta", "b1");
 				string opml = Path.GetTempFileName();
-				File.WriteAllText(opml, "<opml><head><title>T</title></head><body><outline text='Top'><outline text='Inner'><outline text='Alpha' xmlUrl='" + server.Root + "Alpha'/></outline><outline text='Beta' xmlUrl='" + server.Root + "Beta'/></outline></body></opml>");
+				File.WriteAllText(opml, "<opml><head><title>T</title></head><body><outline text='Top'><outline text='Inner &amp; &lt;Co&gt;'><outline text='Alpha' xmlUrl='" + server.Root + "Alpha'/></outline><outline text='Beta' xmlUrl='" + server.Root + "Beta'/></outline></body></opml>");
 				AppDriver.OnUI(() => AppDriver.Invoke(app.Form, "ImportOpml", opml, false));
 				AppDriver.WaitFor(() => app.Node("Top") != null && app.Node("Top").totalUnread == 3);
 				app.Idle();
-				Assert.Equal("Inner (2)", app.Node("Inner").Text);
+				Assert.Equal("Inner & <Co> (2)", app.Node("Inner & <Co>").Text);
+				// a folder's title heads its items as text
+				app.Select(app.Node("Inner & <Co>"));
+				Assert.Contains("Inner &amp; &lt;Co&gt; | 2 unread", app.ContentText);
 
 				app.Select(app.Node("Alpha"));
 				Read(app, "a1");
-				Assert.Equal(new[] { "Alpha (1)", "Inner (1)", "Top (2)" }, new[] { "Alpha", "Inner", "Top" }.Select(t => app.Node(t).Text));
+				Assert.Equal(new[] { "Alpha (1)", "Inner & <Co> (1)", "Top (2)" }, new[] { "Alpha", "Inner & <Co>", "Top" }.Select(t => app.Node(t).Text));
 				app.TreeMenu(app.Node("Top"), "Mark All as Read");
 				AppDriver.WaitFor(() => app.Node("Top").totalUnread == 0);
-				Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { "Alpha", "Beta", "Inner", "Top" }.Select(t => app.Node(t).totalUnread));
+				Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { "Alpha", "Beta", "Inner & <Co>", "Top" }.Select(t => app.Node(t).totalUnread));
 			}
 		}
 	}

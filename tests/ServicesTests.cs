@@ -67,11 +67,20 @@ namespace Tests
 					return Html(((workingTitle.WebBrowser)typeof(NewSubscription).GetField("webBrowser1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).axWebBrowser1);
 				});
 				Assert.Contains("Mono news", sample);
-				AppDriver.OnUI(() => AppDriver.Button(wizard, "Next >").PerformClick());
+				// a changed term is searched on Next; the samples keep their markup, but not their script
+				Put("feeds.example/birds.xml", ProgramTests.Feed("Birds", "Heron").Replace("Text of Heron", "&lt;b&gt;Heron&lt;/b&gt; seen&lt;script&gt;count()&lt;/script&gt;"));
+				sample = AppDriver.OnUI(() =>
+				{
+					wizard.Controls.Find("txtWeblogSearch", true)[0].Text = "heron";
+					AppDriver.Button(wizard, "Next >").PerformClick();
+					return Html(((workingTitle.WebBrowser)typeof(NewSubscription).GetField("webBrowser1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).axWebBrowser1);
+				});
+				Assert.Contains("<b>Heron</b> seen", sample);
+				Assert.DoesNotContain("count()", sample);
 				AppDriver.OnUI(() => AppDriver.Button(wizard, "Finish").PerformClick());
-				AppDriver.WaitFor(() => app.Node("Feedster search: mono") != null);
+				AppDriver.WaitFor(() => app.Node("Feedster search: heron") != null);
 				app.Idle();
-				Assert.Equal(1, app.Node("Feedster search: mono").totalUnread);
+				Assert.Equal(1, app.Node("Feedster search: heron").totalUnread);
 			}
 		}
 

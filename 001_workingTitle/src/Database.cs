@@ -86,18 +86,28 @@ namespace workingTitle
 		{
 			SoapFormatter bnfmt = new SoapFormatter();
 			FileStream fs = new FileStream(path, FileMode.Open );
-			Database temp = (Database)bnfmt.Deserialize(fs);
-			fs.Close();
-			return temp;
+			try
+			{
+				return (Database)bnfmt.Deserialize(fs);
+			}
+			finally
+			{
+				fs.Close();
+			}
 		}
 
 		public static Database Load(string path)
 		{
             IFormatter formatter = new BinaryFormatter(); 
 			Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-			Database temp = (Database)formatter.Deserialize(stream);
-            stream.Close();
-			return temp;
+			try
+			{
+				return (Database)formatter.Deserialize(stream);
+			}
+			finally
+			{
+				stream.Close();
+			}
 		}
 
 		public void SaveXML(string path)
@@ -262,7 +272,9 @@ namespace workingTitle
 					if(_logOp.Count>0)
 					{
                         lo = (LogicCode)_logOp.Dequeue();
-                        lastSearch = results;
+                        // the next expression's records are looked up here by a binary search on id
+                        lastSearch = new ArrayList(results);
+                        lastSearch.Sort(rc);
                         bIntersect = true;
 					}
 				}
@@ -369,12 +381,13 @@ namespace workingTitle
 
 		public bool LoadRecords(string path)
 		{
+			FileStream stream = null;
 			try
 			{
 				if(File.Exists(path+Name+".bin"))
 				{
 					BinaryFormatter formatter = new BinaryFormatter(); 
-					FileStream stream = new FileStream(path+Name+".bin", FileMode.Open);
+					stream = new FileStream(path+Name+".bin", FileMode.Open);
 					_records = null;
 					_records = (ArrayList)formatter.Deserialize(stream);
 					_identity = (int)formatter.Deserialize(stream);
@@ -388,7 +401,12 @@ namespace workingTitle
 			}
 			catch(Exception)
 			{
-				// do nothing, we'll start fresh.
+				// the file can't be read: we'll start fresh.
+				if(stream != null)
+				{
+					stream.Close();
+				}
+				_records = new ArrayList();
 			}
 			return true;
 		}
@@ -753,7 +771,12 @@ namespace workingTitle
 			//Switch Statement which will handle all different types of data that can be sorted.
 			try
 			{
-				switch(objRecordX.Values[SortColumn].GetType().ToString())
+				// a null value sorts before any other
+				if(valX == null || valY == null)
+				{
+					iCompareResult = (valX == null ? 0 : 1) - (valY == null ? 0 : 1);
+				}
+				else switch(objRecordX.Values[SortColumn].GetType().ToString())
 				{
 					//If the Datatype is a DateTime
 					case "System.DateTime":

@@ -25,6 +25,8 @@ namespace workingTitle
             {
                 msg = "error:" + err.ToString();
                 Console.WriteLine(msg);
+                conn.Close();
+                throw;
             }
             return r;
         }
@@ -80,6 +82,8 @@ namespace workingTitle
             {
                 msg = spName + " error:" + err.ToString();
                 Console.WriteLine(msg);
+                conn.Close();
+                throw;
             }
             return r;
         }
@@ -108,6 +112,7 @@ namespace workingTitle
             catch (Exception e)
             {
                 m = spName + " error:" + e.ToString();
+                throw;
             }
             finally
             {

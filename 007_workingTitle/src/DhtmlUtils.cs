@@ -46,7 +46,7 @@ namespace workingTitle
         public static IHTMLElement FindOwner(IHTMLElement e)
         {
             IHTMLElement p = e.parentElement;
-            while (p.tagName != "BODY")
+            while (e.tagName != "BODY")
             {
                 if (e.tagName == "DIV")
                 {

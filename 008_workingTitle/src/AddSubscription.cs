@@ -276,12 +276,13 @@ namespace workingTitle
 					ds.ReadXml(url);
 					lbSearch.DisplayMember = "title";
 					// If the reply has no outline elements, the table is null and the list comes
-					// up empty; any download or parse error is caught, and the list is left as it
+					// up empty; a download or parse error is shown, and the list is left as it
 					// was.
 					lbSearch.DataSource = ds.Tables["outline"];
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					MessageBox.Show("Search error: " + ex.Message);
 				}
 
 			}
@@ -308,10 +309,14 @@ namespace workingTitle
 				{
 					object o = lb.Items[lb.SelectedIndex];;
 
-					// The item type is matched by its full name; only DataRowView entries, which
-					// come from the search binding, produce an address.
+					// The item type is matched by its full name: DataRowView entries come from the
+					// search binding, an RSSFile from an address loaded directly.
 					switch (o.GetType().ToString())
 					{
+						case "workingTitle.RSSFile":
+							newSub = ((RSSFile) o).url;
+							found = true;
+							break;
 						case "System.Data.DataRowView":
 							DataRowView rsss = (DataRowView) lb.Items[lb.SelectedIndex];
 							// The column is read by position, so the address depends on the column

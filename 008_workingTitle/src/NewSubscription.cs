@@ -7,6 +7,7 @@ using System.Xml;
 using System.Text;
 using System.Web;
 using mshtml;
+using Ganss.Xss;
 
 namespace workingTitle
 {
@@ -124,6 +125,7 @@ namespace workingTitle
 						wizardControl.EnableNextButton=WizardControl.Status.Default;
 						break;
 					case 3: //going from start to weblog search term
+						rssFile = null;
 						wizardControl.SelectedIndex = 4;
 						txtWeblogSearch.Focus();
 						break;
@@ -151,7 +153,7 @@ namespace workingTitle
 					string myUrl = txtUrl.Text;
 					
 					//stop invalid urls
-					if(!myUrl.StartsWith("http://"))
+					if(!myUrl.StartsWith("http://") && !myUrl.StartsWith("https://"))
 						myUrl = "http://" + myUrl;
 
 					if(rssFile.Load(myUrl))
@@ -764,7 +766,7 @@ namespace workingTitle
 			}
 			foreach(XmlNode node in(xml.SelectNodes("//outline")))
 			{
-				lbBlogs.Items.Add(node.Attributes["title"].Value);
+				lbBlogs.Items.Add(((XmlElement)node).GetAttribute("title"));
 			}
 			
 		}
@@ -803,7 +805,7 @@ namespace workingTitle
 							htmlStr.Append("<p>Source: <a href='" + HttpUtility.HtmlAttributeEncode(newItem.source.url) + "'>" + HttpUtility.HtmlEncode(newItem.source.source) + "</a></p>");	
 					}
 
-					htmlStr.Append("<p>" + HttpUtility.HtmlDecode(newItem.description) + "</p>");	
+					htmlStr.Append("<p>" + new HtmlSanitizer().Sanitize(HttpUtility.HtmlDecode(newItem.description) ?? "") + "</p>");	
 					htmlStr.Append("</div>");
 
 				}
@@ -829,7 +831,8 @@ namespace workingTitle
 
 		private void txtWeblogSearch_TextChanged(object sender, System.EventArgs e)
 		{
-		
+			// a new term has not been searched yet
+			rssFile = null;
 		}
 
 		private void txtUrl_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)

@@ -45,6 +45,7 @@ namespace workingTitle
 					images[i] = bmp.Clone(area, bmp.PixelFormat);
 					area.X += bmp.Height;
 				}
+				bmp.Dispose();
 			}
 			public static System.Drawing.Image New
 			{
@@ -1837,6 +1838,11 @@ namespace workingTitle
 
 		private IHTMLElement GetPreviousItem()
 		{
+			// no item has been selected yet
+			if (selected == null)
+			{
+				return null;
+			}
 			if (selected.offsetTop < vScrollBar1.Value)
 			{
 				IHTMLDocument2 doc2 = (IHTMLDocument2) webBrowser1.axWebBrowser1.Document;
@@ -1880,6 +1886,11 @@ namespace workingTitle
 
 		private IHTMLElement GetNextItem()
 		{
+			// no item has been selected yet
+			if (selected == null)
+			{
+				return null;
+			}
 			if ((selected.offsetTop+selected.offsetHeight) > (vScrollBar1.Value + webBrowser1.axWebBrowser1.Height))
 			{
 				IHTMLDocument2 doc2 = (IHTMLDocument2) webBrowser1.axWebBrowser1.Document;
@@ -1951,9 +1962,10 @@ namespace workingTitle
 
 		private void Export(string path)
 		{
+			XmlTextWriter xml = null;
 			try
 			{
-				XmlTextWriter xml = new XmlTextWriter(path, Encoding.UTF8);
+				xml = new XmlTextWriter(path, Encoding.UTF8);
 				xml.Formatting = Formatting.Indented;
 				
 				xml.WriteProcessingInstruction("xml","version='1.0' encoding='UTF-8'");
@@ -1980,6 +1992,10 @@ namespace workingTitle
 			}
 			catch(Exception e)
 			{
+				if (xml != null)
+				{
+					xml.BaseStream.Close();
+				}
 				MessageBox.Show("The following error occured while exporting: " + e.Message);
 			}
 		}
@@ -2129,7 +2145,7 @@ namespace workingTitle
 				else
 				{
 					_subscribeFeed.IsEnabled = false;
-					miSubscribe.Text = "Subscribe to ...";
+					_subscribeFeed.Text = "Subscribe to ...";
 				}
 				_viewHtml.IsEnabled = true;
 				_whosTalking.IsEnabled = true;
@@ -2244,7 +2260,7 @@ namespace workingTitle
 			StringBuilder builder = new StringBuilder();
 			if (renderHeader)
 			{
-				builder.Append("<div id='FolderHeader'>"+node.title+" | "+node.totalUnread+" unread items </div>");
+				builder.Append("<div id='FolderHeader'>"+System.Web.HttpUtility.HtmlEncode(node.title)+" | "+node.totalUnread+" unread items </div>");
 			}
 			foreach (ContentTreeNode tn in node.Nodes)
 			{
@@ -2430,6 +2446,7 @@ namespace workingTitle
 				_settings.sProxyUsername = frm.tbUsername.Text;
 				_settings.bExternalLinks = frm.cbExternaLinks.Checked;
 				WriteSettings();
+				SetSettings();
 			}
 			frm.Close();
 			frm = null;
@@ -2664,6 +2681,7 @@ namespace workingTitle
 			{
 				StreamReader sr = new StreamReader(path);
 				string sSource = sr.ReadToEnd();
+				sr.Close();
 				string tidiedXML = Utils.TidyXMLString2String(sSource);
 				if (tidiedXML != null)
 				{
@@ -2746,7 +2764,8 @@ namespace workingTitle
 
 		private void createHtmlTab(string url)
 		{
-			if (_settings.bExternalLinks)
+			// only web addresses go to the system browser; feeds' other links and local pages open in a tab
+			if (_settings.bExternalLinks && (url.StartsWith("http://") || url.StartsWith("https://")))
 			{
 				Process.Start(url);
 			}
@@ -2855,7 +2874,7 @@ namespace workingTitle
 				int ret = m_agg.ProcessSubscription(m_subs.GetSubscription(node.contentId), node, true, null);
 				if (ret == -1)
 				{
-					MessageBox.Show(this, "Error Setting Up Feed: "+node.Tag, "Vox Lite Error");
+					Invoke((MethodInvoker)delegate { MessageBox.Show(this, "Error Setting Up Feed: "+node.Tag, "Vox Lite Error"); });
 					m_treeView.DeleteRssNode(node, m_subs, true);
 				}
 			}
@@ -3098,6 +3117,10 @@ namespace workingTitle
 			}
 			catch (Exception e)
 			{
+				if (mess)
+				{
+					MessageBox.Show(this, "The update check failed: " + e.Message);
+				}
 			}
 		}	
 

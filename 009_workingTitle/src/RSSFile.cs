@@ -179,7 +179,7 @@ namespace workingTitle
 		// Reader used to parse the downloaded feed
 		private System.Xml.XmlTextReader xtrRss = null;
 
-		// This stores the eTag (LastModified) property sent back from the webserver
+		// This stores the ETag header sent back from the webserver
 		public string eTag         = null;
 		public bool AutoDiscovery  = false;
 		public bool Credentials    = false;
@@ -304,20 +304,25 @@ namespace workingTitle
 			response = (HttpWebResponse) request.GetResponse();
 
 			Stream stm = response.GetResponseStream();
-			eTag	   = response.LastModified.ToString();
+			eTag	   = response.Headers["ETag"];
 
-			if (!stm.CanSeek)
+			try
 			{
-				MemoryStream memStream = new MemoryStream();
-				byte [] buf = new byte[4096];
-				int read;
-				while ((read = stm.Read(buf, 0, 4096)) != 0)
-					memStream.Write(buf, 0, read);
+				if (!stm.CanSeek)
+				{
+					MemoryStream memStream = new MemoryStream();
+					byte [] buf = new byte[4096];
+					int read;
+					while ((read = stm.Read(buf, 0, 4096)) != 0)
+						memStream.Write(buf, 0, read);
 
-				stm = memStream;
+					stm = memStream;
+				}
 			}
-
-			response.Close();
+			finally
+			{
+				response.Close();
+			}
 			return stm;
 		}
 
@@ -331,7 +336,7 @@ namespace workingTitle
 				Match m = Regex.Match(xmlProcessingInstruction, @"encoding\s*=\s*[""']?([^'"" >]+?)[ '""]");
 				if (m.Success)
 				{
-					string enc = m.Value;
+					string enc = m.Groups[1].Value;
 					enc = enc.Replace("encoding=", "");
 					enc = enc.Replace("\"", "");
 					enc = enc.Replace("'", "");

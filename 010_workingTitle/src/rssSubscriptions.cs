@@ -10,6 +10,7 @@ using CookComputing.XmlRpc;
 using System.Windows.Forms;
 using System.Data;
 using System.Data.SqlClient;
+using Ganss.Xss;
 
 
 namespace workingTitle
@@ -109,6 +110,9 @@ namespace workingTitle
 		public ArrayList subscriptions;
 
 		public bool _bSubHarmonizerOn = false;
+
+		// takes script and its kin out of the descriptions that feeds send
+		private static readonly HtmlSanitizer sanitizer = new HtmlSanitizer();
 
 		public rssSubscriptions()
 		{
@@ -247,7 +251,7 @@ namespace workingTitle
 						s.Append("<p>Source: " + HttpUtility.HtmlEncode(source) + "</p>");
 					}
 
-					s.Append(HttpUtility.HtmlDecode(description) + "</div>");
+					s.Append(sanitizer.Sanitize(HttpUtility.HtmlDecode(description) ?? "") + "</div>");
 
 					s.Append("</div>");
 				}  
@@ -298,8 +302,14 @@ namespace workingTitle
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof (rssSubscriptions));
 			System.IO.TextWriter writer = new System.IO.StreamWriter("subs.xml");
-			serializer.Serialize(writer, this);
-			writer.Close();
+			try
+			{
+				serializer.Serialize(writer, this);
+			}
+			finally
+			{
+				writer.Close();
+			}
 		}
     
 		public void Import(string strPath)
@@ -466,7 +476,8 @@ namespace workingTitle
 				download = true;
 				strUrl = (string) rec.Values["enclosureUrl"];
 				// extract the filename
-				int startPos = strUrl.LastIndexOf("/");
+				// the name ends at the last separator, so the file stays in the folder
+				int startPos = strUrl.LastIndexOfAny(new char[] {'/', '\\'});
 				strFileName = strUrl.Substring(startPos + 1,
 					strUrl.Length - (startPos + 1));
 				try

@@ -29,7 +29,7 @@ namespace workingTitle {
 						}
 					}
 				}
-				return(edits.TotalEditLength.ToString());
+				return(strDiff.ToString());
 			} catch(Exception) {
 				return null;
 			}
@@ -111,7 +111,7 @@ namespace workingTitle {
               //Replace &nbsp;
               text = text.Replace("&nbsp;", " ");
               text = text.Replace("&apos;", "'");
-              text = text.Replace("&quot;", "'");
+              text = text.Replace("&quot;", "\"");
               return text.ToString();
 		}
 

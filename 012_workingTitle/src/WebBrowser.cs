@@ -192,11 +192,11 @@ namespace workingTitle
 	public struct tagMSG 
 	{ 
 		public IntPtr  hwnd; 
-		public int     lParam; 
 		public uint    message; 
-		public tagPOINT   pt; 
+		public IntPtr  wParam; 
+		public IntPtr  lParam; 
 		public uint    time; 
-		public uint    wParam; 
+		public tagPOINT   pt; 
 	} 
 
 	#endregion
@@ -283,6 +283,7 @@ namespace workingTitle
 		public void Init()
 		{
 			object ob=System.Reflection.Missing.Value;
+			object old=axWebBrowser1.Document;
 
 			if(_bScroll == false)
 			{
@@ -296,7 +297,7 @@ namespace workingTitle
 			object o = null;
 			while (o == null)
 			{
-				if(doc != null)
+				if(doc != null && doc != old)
 				{
 					o=(IHTMLElement)doc.body;					
 				}
@@ -392,7 +393,8 @@ namespace workingTitle
  			// Replaces the body's content while keeping the document, so the handlers already
  			// bound stay in place.
  			doc.body.innerHTML = html.ToString();
-			this.axWebBrowser1.Refresh(); 		
+			// repaints only: the control's own Refresh would reload the page and lose the new body
+			((Control)this.axWebBrowser1).Refresh(); 		
 			
 			if(vsb != null)
 			{				
@@ -561,16 +563,16 @@ namespace workingTitle
 		}
 		
 		/// <summary>
-		/// Returns 1 (S_FALSE), so the browser still handles the key itself, receiving the message
-		/// field as it was rewritten below.
+		/// Returns 1 (S_FALSE), so the browser still handles the key itself, receiving the key as
+		/// it was rewritten below.
 		/// </summary>
 		public int TranslateAccelerator(ref tagMSG lpmsg, ref Guid pguidCmdGroup, uint nCmdID )			 
 		{
 			Console.WriteLine("TranslateAccelerator");
-			// A message whose field equals 0x0074 is rewritten to 82 before the browser sees it.
-			if(lpmsg.message == 0x0074)
+			// The F5 key (0x0074) is rewritten to R (82) before the browser sees it.
+			if(lpmsg.wParam == (IntPtr)0x0074)
 			{
-				lpmsg.message = 82;
+				lpmsg.wParam = (IntPtr)82;
 			}
 
 			return 1;
@@ -666,8 +668,8 @@ namespace workingTitle
 	public delegate void HtmlEventHandler(object s, HtmlEventArgs e);
 
 	/// <summary>
-	/// Rebinds only keydown and click on the current document and subscribes to NewWindow2; every
-	/// call adds another subscription.
+	/// Rebinds only keydown and click on the current document and subscribes to NewWindow2 once,
+	/// however often it is called.
 	/// </summary>
 	public void button1_Click()
 	{
@@ -675,6 +677,7 @@ namespace workingTitle
 		doc.onkeydown =  this; 
 		doc.onclick = this;
 
+		axWebBrowser1.NewWindow2 -= new AxSHDocVw.DWebBrowserEvents2_NewWindow2EventHandler( newwindow );
 		axWebBrowser1.NewWindow2 += new AxSHDocVw.DWebBrowserEvents2_NewWindow2EventHandler( newwindow );
 		((ICustomDoc)doc).SetUIHandler(this); 
 	} 

@@ -35,15 +35,12 @@ namespace Menees.DiffUtils
 		public void Add(Edit edit)
 		{
 			_edits.Add(edit);
-			TotalEditLength += edit.Length;
 		}
 
 		public int Count
 		{
 			get { return _edits.Count; }
 		}
-
-		public int TotalEditLength;
 
 		public IEnumerator GetEnumerator()
 		{
