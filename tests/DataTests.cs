@@ -173,6 +173,29 @@ namespace Tests
 			}
 		}
 
+		// The older Add Subscription dialog, which no menu opens: a feed loaded by its address is subscribed by Add.
+		[Fact]
+		public void TheAddDialogSubscribesAFeedLoadedByItsAddress()
+		{
+			using (FeedServer server = Server())
+			{
+				string url = OnUI(() =>
+				{
+					string subscribed = null;
+					using (AddSubscription dialog = new AddSubscription())
+					{
+						dialog.SubscribeClicked += (o, e) => subscribed = e.url;
+						dialog.txtSearch.Text = server.Root + "a.xml";
+						Invoke(dialog, "btnSearch_Click", null, EventArgs.Empty);
+						dialog.lbSearch.SelectedIndex = 0;
+						Invoke(dialog, "btnSubscribe_Click", null, EventArgs.Empty);
+					}
+					return subscribed;
+				});
+				Assert.Equal(server.Root + "a.xml", url);
+			}
+		}
+
 		[Fact]
 		public void FoldersAreMadeRenamedAndDeletedAndTheTreeOutlivesARestart()
 		{
