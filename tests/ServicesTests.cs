@@ -58,13 +58,14 @@ namespace Tests
 			{
 				app.Menu("File", "New", "New Subscription");
 				NewSubscription wizard = AppDriver.Dialog<NewSubscription>();
+				AxSHDocVw.AxWebBrowser samples = ((workingTitle.WebBrowser)typeof(NewSubscription).GetField("webBrowser1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).axWebBrowser1;
 				string sample = AppDriver.OnUI(() =>
 				{
 					((RadioButton)wizard.Controls.Find("radioSelect3", true)[0]).Checked = true;
 					AppDriver.Button(wizard, "Next >").PerformClick();
 					wizard.Controls.Find("txtWeblogSearch", true)[0].Text = "mono";
 					((Button)wizard.Controls.Find("btnSearchFeedster", true)[0]).PerformClick();
-					return Html(((workingTitle.WebBrowser)typeof(NewSubscription).GetField("webBrowser1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).axWebBrowser1);
+					return Html(samples);
 				});
 				Assert.Contains("Mono news", sample);
 				// a changed term is searched on Next; the samples keep their markup, but not their script
@@ -73,7 +74,7 @@ namespace Tests
 				{
 					wizard.Controls.Find("txtWeblogSearch", true)[0].Text = "heron";
 					AppDriver.Button(wizard, "Next >").PerformClick();
-					return Html(((workingTitle.WebBrowser)typeof(NewSubscription).GetField("webBrowser1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).axWebBrowser1);
+					return Html(samples);
 				});
 				Assert.Contains("<b>Heron</b> seen", sample);
 				Assert.DoesNotContain("count()", sample);

@@ -790,6 +790,7 @@ namespace workingTitle
 				htmlStr.Append("<div id='Header'><a href='" + HttpUtility.HtmlAttributeEncode(rssFile.url) + "'>" + HttpUtility.HtmlEncode(rssFile.channel.title) + "</a></div>");
 
 				htmlStr.Append("<div id='Content'>");
+				HtmlSanitizer sanitizer = new HtmlSanitizer();
               
 				foreach(Item newItem in rssFile.channel.items)
 				{
@@ -805,7 +806,7 @@ namespace workingTitle
 							htmlStr.Append("<p>Source: <a href='" + HttpUtility.HtmlAttributeEncode(newItem.source.url) + "'>" + HttpUtility.HtmlEncode(newItem.source.source) + "</a></p>");	
 					}
 
-					htmlStr.Append("<p>" + new HtmlSanitizer().Sanitize(HttpUtility.HtmlDecode(newItem.description) ?? "") + "</p>");	
+					htmlStr.Append("<p>" + sanitizer.Sanitize(HttpUtility.HtmlDecode(newItem.description) ?? "") + "</p>");	
 					htmlStr.Append("</div>");
 
 				}
