@@ -84,11 +84,11 @@ namespace workingTitle
 
 		public static Database LoadXML(string path)
 		{
-			SoapFormatter bnfmt = new SoapFormatter();
+			SoapFormatter formatter = new SoapFormatter();
 			FileStream fs = new FileStream(path, FileMode.Open );
 			try
 			{
-				return (Database)bnfmt.Deserialize(fs);
+				return (Database)formatter.Deserialize(fs);
 			}
 			finally
 			{
@@ -112,9 +112,9 @@ namespace workingTitle
 
 		public void SaveXML(string path)
 		{
-			SoapFormatter bnfmt = new SoapFormatter();
+			SoapFormatter formatter = new SoapFormatter();
 			Stream fs = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None);
-			bnfmt.Serialize(fs, this);
+			formatter.Serialize(fs, this);
 			fs.Close();
 		}
 
@@ -695,10 +695,10 @@ namespace workingTitle
 				}
 				else
 				{
-					ArrayList nav = new ArrayList();
-					_duplicatePot.Add(nav);
-					_index.Add(key, nav);
-					((ArrayList)_index[key]).Add(val);
+					ArrayList records = new ArrayList();
+					_duplicatePot.Add(records);
+					_index.Add(key, records);
+					records.Add(val);
 				}
 			}
 		}

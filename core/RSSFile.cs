@@ -313,7 +313,7 @@ namespace workingTitle
 					MemoryStream memStream = new MemoryStream();
 					byte [] buf = new byte[4096];
 					int read;
-					while ((read = stm.Read(buf, 0, 4096)) != 0)
+					while ((read = stm.Read(buf, 0, buf.Length)) != 0)
 						memStream.Write(buf, 0, read);
 
 					stm = memStream;
@@ -388,8 +388,7 @@ namespace workingTitle
 					sr = new StreamReader(stm, enc);
 				}
 
-				string contentFromUrl = null;
-				contentFromUrl = sr.ReadToEnd();
+				string contentFromUrl = sr.ReadToEnd();
 
 				if (AutoDiscovery == true)
 				{
@@ -540,7 +539,6 @@ namespace workingTitle
 			bool fFinished				= false;
 			bool fIgnoreCurrentElement	= false;
 			
-			int nDepth					= xtrRss.Depth;
 			while(!xtrRss.EOF && !fFinished)
 			{
 				if (fIgnoreCurrentElement)
@@ -612,7 +610,6 @@ namespace workingTitle
 		{
 			bool fFinished=false;
 
-			int nDepth = xtrRss.Depth;
 			while(!xtrRss.EOF && !fFinished)
 			{
 				xtrRss.Read();

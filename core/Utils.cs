@@ -24,7 +24,7 @@ namespace workingTitle {
 					foreach (Edit edit in edits) {
 						switch (edit.Type) {
 							case EditType.Change:
-								strDiff.Append("<span class='changed'>"+((string)(FirstFileLines[edit.StartA]))+"</span>");
+								strDiff.Append("<span class='changed'>"+FirstFileLines[edit.StartA]+"</span>");
 								break;
 						}
 					}
@@ -69,18 +69,16 @@ namespace workingTitle {
 			StringBuilder sb = new StringBuilder();
 
 			bool InsideTag = true;
-			bool InsideText = false;
 
 			foreach (char x in html.ToCharArray()) {
 				if (InsideTag) {
-					if (x.ToString() == "<") InsideTag = false;
+					if (x == '<') InsideTag = false;
 					else {
-						InsideText = true;
 						sb.Append(x);
 					}
 				}
 				else {
-					if (x.ToString() == ">") InsideTag = true;
+					if (x == '>') InsideTag = true;
 				}
 			}
 			return sb.ToString();
@@ -90,18 +88,16 @@ namespace workingTitle {
 			StringBuilder sb = new StringBuilder();
 
 			bool InsideTag = true;
-			bool InsideText = false;
 
 			foreach (char x in html.ToCharArray()) {
 				if (InsideTag) {
-					if (x.ToString() == "<") InsideTag = false;
+					if (x == '<') InsideTag = false;
 					else {
-						InsideText = true;
 						sb.Append(x);
 					}
 				}
 				else {
-					if (x.ToString() == ">") InsideTag = true;
+					if (x == '>') InsideTag = true;
 				}
 			}
 			return RemoveTextFormatting(sb.ToString());
@@ -112,7 +108,7 @@ namespace workingTitle {
               text = text.Replace("&nbsp;", " ");
               text = text.Replace("&apos;", "'");
               text = text.Replace("&quot;", "\"");
-              return text.ToString();
+              return text;
 		}
 
 		public static string HTML2RTF(string html) {

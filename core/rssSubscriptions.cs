@@ -159,7 +159,7 @@ namespace workingTitle
 		{
 			Table table = dbUtils.Database.GetTable("Items");
 			Query q = new Query(table);
-			string title,link,description,strId,img_src,source;
+			string title,link,description,strId,source;
 			DateTime dt;
 			StringBuilder s = new StringBuilder();
 			q.OperationType = OpType.Select;
@@ -205,7 +205,6 @@ namespace workingTitle
 
 					description = (string)rec.Values["description"];
 					link = null;
-					img_src =(string) rec.Values["comments"];
 					source = (string)rec.Values["source"];
 					string sourceUrl =(string)rec.Values["sourceUrl"] ;
 
@@ -441,7 +440,7 @@ namespace workingTitle
 		public void DownloadEnclosures(string path)
 		{
 			WaitCallback wc = new WaitCallback(DownloadEnclosures);
-			ThreadPool.QueueUserWorkItem(wc,(object)path);
+			ThreadPool.QueueUserWorkItem(wc,path);
 		}
 
 		public rssSubscription GetSubscription(int subId)

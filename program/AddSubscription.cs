@@ -301,13 +301,13 @@ namespace workingTitle
 			// The tab control has only one page, the search page at index 0.
 			if (Subscribed.SelectedIndex == 0)
 			{
-				TabPage tabPagea = (TabPage) Subscribed.TabPages[Subscribed.SelectedIndex];
+				TabPage tabPage = Subscribed.TabPages[Subscribed.SelectedIndex];
 				// lbSearch is the only control on that page, so it is Controls[0].
-				ListBox lb = (ListBox) tabPagea.Controls[0];
+				ListBox lb = (ListBox) tabPage.Controls[0];
 
 				if (lb.SelectedIndex > -1)
 				{
-					object o = lb.Items[lb.SelectedIndex];;
+					object o = lb.Items[lb.SelectedIndex];
 
 					// The item type is matched by its full name: DataRowView entries come from the
 					// search binding, an RSSFile from an address loaded directly.
@@ -318,10 +318,10 @@ namespace workingTitle
 							found = true;
 							break;
 						case "System.Data.DataRowView":
-							DataRowView rsss = (DataRowView) lb.Items[lb.SelectedIndex];
+							DataRowView row = (DataRowView) o;
 							// The column is read by position, so the address depends on the column
 							// order that ReadXml inferred from the outline attributes.
-							newSub = rsss.Row.ItemArray[3].ToString();
+							newSub = row.Row.ItemArray[3].ToString();
 							found = true;
 							break;
 					}

@@ -335,7 +335,7 @@ namespace workingTitle
 		private CommandBarButton _titlesOnly;
 		private CommandBarButton _visitForum;
 		private CommandBarButton _reportBug;
-		private CommandBarButton _markFolllowUp;
+		private CommandBarButton _markFollowUp;
 		private CommandBarCheckBox _searchDayPop;
 		private CommandBarCheckBox _searchEbay;
 		private CommandBarCheckBox _searchFeedster;
@@ -416,7 +416,7 @@ namespace workingTitle
 			webBrowser1.MouseWheel += new MouseEventHandler(WebBrowser_MouseWheel);
 
 			m_agg.FinishedAgg += new FinishedAggEventHandler(m_agg_FinishedAgg);
-            m_treeView.Populate2(null);
+            m_treeView.Populate(null);
 			columnSorter = new ListViewColumnSorter();
 			columnSorter.CurrentColumn = 1;
 			SetupListView();
@@ -459,7 +459,6 @@ namespace workingTitle
 		private void DisplayDescription(bool displayDescription)
 		{
 			IHTMLDocument3 doc = (IHTMLDocument3) webBrowser1.axWebBrowser1.Document;
-			IHTMLDocument2 doc2 = (IHTMLDocument2) webBrowser1.axWebBrowser1.Document;
 			string s;
 			IHTMLElementCollection nameEls = doc.getElementsByName("Description");
 			if (displayDescription)
@@ -478,7 +477,6 @@ namespace workingTitle
 
 		private void OnSocketAccept(object acceptedSocket)
 		{
-			Socket soc = (Socket)acceptedSocket;
 		}
 
 		private void CheckFileAssociation()
@@ -731,7 +729,7 @@ namespace workingTitle
 		{
 			// keys typed into a text box (the address and search boxes, a label edit) stay there
 			if (!(ActiveControl is TextBoxBase || ActiveControl is ComboBox))
-				ProcessKey(((Keys)e.KeyCode));
+				ProcessKey(e.KeyCode);
 			base.OnKeyUp(e);
 		}
 
@@ -759,7 +757,7 @@ namespace workingTitle
 			}
 			else
 			{
-				AxWebBrowser browser = (AxWebBrowser) ((Control) tcHtml.SelectedTab).Controls[0];
+				AxWebBrowser browser = (AxWebBrowser) tcHtml.SelectedTab.Controls[0];
 				try
 				{
 					((IHTMLDocument2)browser.Document).execCommand("Refresh", false, null);
@@ -777,7 +775,7 @@ namespace workingTitle
 			}
 			else
 			{
-				AxWebBrowser browser = (AxWebBrowser) ((Control) tcHtml.SelectedTab).Controls[0];
+				AxWebBrowser browser = (AxWebBrowser) tcHtml.SelectedTab.Controls[0];
 				try
 				{
 					browser.GoBack();
@@ -795,7 +793,7 @@ namespace workingTitle
 			}
 			else
 			{
-				AxWebBrowser browser = (AxWebBrowser) ((Control) tcHtml.SelectedTab).Controls[0];
+				AxWebBrowser browser = (AxWebBrowser) tcHtml.SelectedTab.Controls[0];
 				try
 				{
 					browser.GoForward();
@@ -813,7 +811,7 @@ namespace workingTitle
 			}
 			else
 			{
-				AxWebBrowser browser = (AxWebBrowser) ((Control) tcHtml.SelectedTab).Controls[0];
+				AxWebBrowser browser = (AxWebBrowser) tcHtml.SelectedTab.Controls[0];
 				try
 				{
 					browser.Stop();
@@ -973,9 +971,9 @@ namespace workingTitle
 		static void Main() 
 		{
 			NewsAggregator na = new NewsAggregator();
-			CustomExceptionHandler exiHandle = new CustomExceptionHandler();
-			System.Windows.Forms.Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(exiHandle.Application_ThreadException);
-			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(exiHandle.CurrentDomain_UnhandledException);
+			CustomExceptionHandler exceptionHandler = new CustomExceptionHandler();
+			System.Windows.Forms.Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(exceptionHandler.Application_ThreadException);
+			AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(exceptionHandler.CurrentDomain_UnhandledException);
 			Application.Run(na);
 		}
 		#endregion
@@ -1446,7 +1444,7 @@ namespace workingTitle
 		{
 			m_treeView.SelectedNode = m_contextNode;
 			m_treeView.BeginUpdate();
-			FolderTreeNode node = m_treeView.createNewFolder2(m_treeView.SelectedNode as FolderTreeNode);
+			FolderTreeNode node = m_treeView.createNewFolder(m_treeView.SelectedNode as FolderTreeNode);
 			m_treeView.EndUpdate();
 			if (node != null)
 			{
@@ -1735,7 +1733,6 @@ namespace workingTitle
 		private void MoveToTop()
 		{
 			IHTMLDocument2 doc2 = (IHTMLDocument2) webBrowser1.axWebBrowser1.Document;
-			IHTMLDOMNode body = (IHTMLDOMNode) doc2.body;
 			IHTMLWindow2 w2 = (IHTMLWindow2) doc2.frames;
 			w2.scrollTo(0,0);
 		}
@@ -1743,7 +1740,6 @@ namespace workingTitle
 		private void MoveTo(int x, int y)
 		{
 			IHTMLDocument2 doc2 = (IHTMLDocument2) webBrowser1.axWebBrowser1.Document;
-			IHTMLDOMNode body = (IHTMLDOMNode) doc2.body;
 			IHTMLWindow2 w2 = (IHTMLWindow2) doc2.frames;
 			w2.scrollTo(x, y);
 		}
@@ -1804,12 +1800,12 @@ namespace workingTitle
 					if (!(bool) r.Values["read"])
 					{
 						Console.WriteLine(r.Values["title"]);
-						Table tablename = (Table) _database.Tables["Items"];
+						Table table = (Table) _database.Tables["Items"];
 						ListDictionary dictAdd = new ListDictionary();
 
 						dictAdd.Add("read", true);
 						
-						tablename.UpdateRecord(r, dictAdd);
+						table.UpdateRecord(r, dictAdd);
 
 						int subId = (int) r.Values["subId"];
 						m_treeView.UpdateItemCount(subId, m_subs.GetSubscription(subId).GetTotalUnread(), null);
@@ -2014,7 +2010,6 @@ namespace workingTitle
 			IHTMLEventObj htmle = e.Event;
 			Console.WriteLine("Event Info\nType: " + htmle.type + "\nElement: " + htmle.srcElement);
 			IHTMLElement element;
-			IHTMLElement selectedEl = (IHTMLElement) selected;
 			IHTMLElement srcEl = htmle.srcElement;
 			switch(htmle.type)
 			{
@@ -2022,18 +2017,14 @@ namespace workingTitle
 				{
 					htmle.cancelBubble = true;
 					Console.WriteLine(htmle.keyCode);
-					IHTMLDOMNode node = (IHTMLDOMNode) selectedEl;
-
 					switch (htmle.keyCode)
 					{
-						// Right
-						case 39:
+						case (int)Keys.Right:
 						{
 							break;
 						}
-						// Up
-						case 38:
-						case 87:
+						case (int)Keys.Up:
+						case (int)Keys.W:
 						{
 							IHTMLElement prevItem = GetPreviousItem();
 							if (prevItem != null)
@@ -2043,11 +2034,9 @@ namespace workingTitle
 							}
 							break;
 						}
-						// Space Bar
-						case 32:
-						// Down
-						case 40:
-						case 83:
+						case (int)Keys.Space:
+						case (int)Keys.Down:
+						case (int)Keys.S:
 						{
 							IHTMLElement nextItem = GetNextItem();
 							if (nextItem != null)
@@ -2122,13 +2111,8 @@ namespace workingTitle
 				ArrayList records = query.Run();
 				Record r = (Record) records[0];
 				string hasComments = (string) r.Values["comments"];
-				string isEnclosure = (string) r.Values["sourceUrl"];
+				string sourceUrl = (string) r.Values["sourceUrl"];
 				string sourceFeedName = (string) r.Values["source"];
-				bool hasEnclosure = false;
-				if (r.Values["enclosureDownloaded"] != null)
-				{
-					hasEnclosure = (bool) r.Values["enclosureDownloaded"];
-				}
 				if (hasComments != null)
 				{
 					_viewComments.IsEnabled = true;
@@ -2137,7 +2121,7 @@ namespace workingTitle
 				{
 					_viewComments.IsEnabled = false;
 				}
-				if (isEnclosure != null)
+				if (sourceUrl != null)
 				{
 					_subscribeFeed.IsEnabled = true;
 					_subscribeFeed.Text = "Subscribe to " + sourceFeedName;
@@ -2178,7 +2162,6 @@ namespace workingTitle
 
 		private void SetupSystemData()
 		{
-			object o = System.Reflection.Missing.Value;
 		}
 		#endregion
 
@@ -2305,7 +2288,7 @@ namespace workingTitle
 			if (ea.newSub)
 			{
 				m_treeView.SelectedNode = null;
-				m_treeView.SelectedNode = (TreeNode)ea.node;
+				m_treeView.SelectedNode = ea.node;
 			}
 		}
 
@@ -2432,7 +2415,7 @@ namespace workingTitle
 			frm.tbProxyServer.Text = _settings.sProxyAddress;
 			frm.tbPassword.Text = _settings.sProxyPassword;
 			frm.tbUsername.Text = _settings.sProxyUsername;
-			frm.cbExternaLinks.Checked = _settings.bExternalLinks;
+			frm.cbExternalLinks.Checked = _settings.bExternalLinks;
 
 			if (frm.ShowDialog() == DialogResult.OK)
 			{
@@ -2444,7 +2427,7 @@ namespace workingTitle
 				_settings.sProxyAddress = frm.tbProxyServer.Text;
 				_settings.sProxyPassword = frm.tbPassword.Text;
 				_settings.sProxyUsername = frm.tbUsername.Text;
-				_settings.bExternalLinks = frm.cbExternaLinks.Checked;
+				_settings.bExternalLinks = frm.cbExternalLinks.Checked;
 				WriteSettings();
 				SetSettings();
 			}
@@ -2463,7 +2446,7 @@ namespace workingTitle
 				Record r = (Record) records[0];
 				if (r.Values["encPath"] != null)
 				{
-					_settings.sEnclosureDownloadFolder = (string)r.Values["encPath"].ToString();
+					_settings.sEnclosureDownloadFolder = r.Values["encPath"].ToString();
 				}
 				if (r.Values["contentInterval"] != null)
 				{
@@ -2582,8 +2565,8 @@ namespace workingTitle
 				{
 					if (node.ChildNodes.Count > 0)
 					{
-						FolderTreeNode f = m_treeView.createNewFolder2(folderNode);
-						XmlAttribute attText = (XmlAttribute) node.Attributes["text"];
+						FolderTreeNode f = m_treeView.createNewFolder(folderNode);
+						XmlAttribute attText = node.Attributes["text"];
 						if (attText == null)
 						{
 							m_treeView.UpdateTitle("New Folder", f);
@@ -2596,55 +2579,55 @@ namespace workingTitle
 					}
 					else
 					{
-						XmlAttribute type = (XmlAttribute) node.Attributes["type"];
-						XmlAttribute text = (XmlAttribute) node.Attributes["text"];
-						XmlAttribute xmlUrl = (XmlAttribute) node.Attributes["xmlUrl"];
-						XmlAttribute xmlurl = (XmlAttribute) node.Attributes["xmlurl"];
-						XmlAttribute title = (XmlAttribute) node.Attributes["title"];
+						XmlAttribute type = node.Attributes["type"];
+						XmlAttribute text = node.Attributes["text"];
+						XmlAttribute xmlUrl = node.Attributes["xmlUrl"];
+						XmlAttribute xmlurl = node.Attributes["xmlurl"];
+						XmlAttribute title = node.Attributes["title"];
 
-						string ty = "";
-						string text2 = "";
+						string outlineType = "";
+						string outlineTitle = "";
 						string rssUrl = "";
 
 						if (type == null)
 						{
-							ty = "folder";
+							outlineType = "folder";
 						}
 						else
 						{
-							ty = type.Value;
+							outlineType = type.Value;
 						}
 						if (title != null)
 						{
-							text2 = title.Value;
+							outlineTitle = title.Value;
 						}
 						if (text != null)
 						{
-							text2 = text.Value;
+							outlineTitle = text.Value;
 						}
 						if (xmlUrl != null)
 						{
-							ty = "rss";
+							outlineType = "rss";
 							rssUrl = xmlUrl.Value;
 						}
 						if (xmlurl != null)
 						{
-							ty = "rss";
+							outlineType = "rss";
 							rssUrl = xmlurl.Value;
 						}
 
-						switch (ty)
+						switch (outlineType)
 						{
 							case "folder":
 							{
-								FolderTreeNode newNode = m_treeView.createNewFolder2(folderNode);
-								if (text2 == "")
+								FolderTreeNode newNode = m_treeView.createNewFolder(folderNode);
+								if (outlineTitle == "")
 								{
 									m_treeView.UpdateTitle("New Folder", newNode);
 								}
 								else
 								{
-									m_treeView.UpdateTitle(text2, newNode);
+									m_treeView.UpdateTitle(outlineTitle, newNode);
 								}
 								break;
 							}
@@ -2654,7 +2637,7 @@ namespace workingTitle
 							}
 							case "rss":
 							{
-								AddSubscription(text2, rssUrl, folderNode);
+								AddSubscription(outlineTitle, rssUrl, folderNode);
 								break;
 							}
 						}
@@ -2706,7 +2689,7 @@ namespace workingTitle
             
 				if (bProgressBar)
 				{
-					folderNode = m_treeView.createNewFolder2(null);
+					folderNode = m_treeView.createNewFolder(null);
 					if (titleNode != null)
 					{
 						m_treeView.UpdateTitle(titleNode.InnerText, folderNode);
@@ -2750,15 +2733,15 @@ namespace workingTitle
 			webBrowser1.HtmlEvent += new WebBrowser.HtmlEventHandler(webBrowser1_HtmlEvent);
 			webBrowser1.axWebBrowser1.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.axWebBrowser1_BeforeNavigate2);
 			webBrowser1.axWebBrowser1.NavigateComplete2 += new DWebBrowserEvents2_NavigateComplete2EventHandler(this.axWebBrowser1_NavigateComplete2);
-			Crownwood.Magic.Controls.TabPage tpTest = new Crownwood.Magic.Controls.TabPage();
-			tpTest.Title = "Loading...";
-			browser.Tag = tpTest;
-			tpTest.Controls.AddRange(new System.Windows.Forms.Control[] {browser});
-			tpTest.Name = "tpContent";
-			tpTest.Size = new System.Drawing.Size(737, 190);
-			tpTest.TabIndex = 0;
-			tcHtml.TabPages.Add(tpTest);
-			tcHtml.SelectedTab = tpTest;
+			Crownwood.Magic.Controls.TabPage tabPage = new Crownwood.Magic.Controls.TabPage();
+			tabPage.Title = "Loading...";
+			browser.Tag = tabPage;
+			tabPage.Controls.AddRange(new System.Windows.Forms.Control[] {browser});
+			tabPage.Name = "tpContent";
+			tabPage.Size = new System.Drawing.Size(737, 190);
+			tabPage.TabIndex = 0;
+			tcHtml.TabPages.Add(tabPage);
+			tcHtml.SelectedTab = tabPage;
 			tcHtml.Invalidate();
 		}
 
@@ -2775,15 +2758,15 @@ namespace workingTitle
 				browser.NavigateComplete2 += new DWebBrowserEvents2_NavigateComplete2EventHandler(axWebBrowser1_NavigateComplete2);
 				browser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(this.html_BeforeNavigate2);
 				browser.Dock = System.Windows.Forms.DockStyle.Fill;
-				Crownwood.Magic.Controls.TabPage tpTest = new Crownwood.Magic.Controls.TabPage();
-				tpTest.Title = "Loading...";
-				browser.Tag = tpTest;
-				tpTest.Controls.AddRange(new System.Windows.Forms.Control[] {browser});
-				tpTest.Name = "tpContent";
-				tpTest.Size = new System.Drawing.Size(737, 190);
-				tpTest.TabIndex = 0;
-				tcHtml.TabPages.Add(tpTest);
-				tcHtml.SelectedTab = tpTest;
+				Crownwood.Magic.Controls.TabPage tabPage = new Crownwood.Magic.Controls.TabPage();
+				tabPage.Title = "Loading...";
+				browser.Tag = tabPage;
+				tabPage.Controls.AddRange(new System.Windows.Forms.Control[] {browser});
+				tabPage.Name = "tpContent";
+				tabPage.Size = new System.Drawing.Size(737, 190);
+				tabPage.TabIndex = 0;
+				tcHtml.TabPages.Add(tabPage);
+				tcHtml.SelectedTab = tabPage;
 				tcHtml.Invalidate();
 				Object o = null;
 				browser.Navigate(url, ref o, ref o, ref o, ref o);
@@ -2868,7 +2851,6 @@ namespace workingTitle
 		private void AddSubscriptionFromUrl(object o)
 		{
 			RssTreeNode node = (RssTreeNode) o;
-			PersonalTreeView parent = (PersonalTreeView) node.TreeView;
 			try
 			{
 				int ret = m_agg.ProcessSubscription(m_subs.GetSubscription(node.contentId), node, true, null);
@@ -2938,7 +2920,7 @@ namespace workingTitle
 			if (m.Msg == WM_KEYUP)
 			{
 				// Swallow the release of the down arrow key
-				if (((IntPtr)m.WParam).ToInt32() == VK_DOWN)
+				if (m.WParam.ToInt32() == VK_DOWN)
 				{
 					return;
 				}
@@ -2973,15 +2955,15 @@ namespace workingTitle
 			}
 			else
 			{
-				Table tablename = (Table) _database.Tables["Items"];
-				Query query = new Query(tablename);
+				Table table = (Table) _database.Tables["Items"];
+				Query query = new Query(table);
 				query.AddExpression("subId", OpCode.Equals, ((ContentTreeNode)node).contentId);
 				ArrayList records = query.Run();
 				foreach (Record r in records)
 				{
 					ListDictionary dictAdd = new ListDictionary();
 					dictAdd.Add("read", true);
-					tablename.UpdateRecord(r, dictAdd);
+					table.UpdateRecord(r, dictAdd);
 				}
 			}
 			return;
@@ -3089,7 +3071,7 @@ namespace workingTitle
 
 		private void DownloadNewVersion(object o)
 		{
-			bool mess = (bool) ((object[]) o)[0];
+			bool messages = (bool) ((object[]) o)[0];
 			ZoopServices zoop = (ZoopServices) ((object[]) o)[1];
 			try
 			{
@@ -3109,7 +3091,7 @@ namespace workingTitle
 				}
 				else
 				{
-					if (mess)
+					if (messages)
 					{
 						MessageBox.Show(this, "Vox Lite is fully up to date.");
 					}
@@ -3117,7 +3099,7 @@ namespace workingTitle
 			}
 			catch (Exception e)
 			{
-				if (mess)
+				if (messages)
 				{
 					MessageBox.Show(this, "The update check failed: " + e.Message);
 				}

@@ -20,7 +20,7 @@ namespace workingTitle
 		public System.Windows.Forms.TextBox tbUsername;
 		private System.Windows.Forms.Label label3;
 		public System.Windows.Forms.TextBox tbPassword;
-		public System.Windows.Forms.CheckBox cbExternaLinks;
+		public System.Windows.Forms.CheckBox cbExternalLinks;
 		private System.Windows.Forms.Button btnOK;
 		private System.Windows.Forms.Button btnCancel;
 		private System.ComponentModel.Container components = null;
@@ -57,7 +57,7 @@ namespace workingTitle
 			this.tbUsername = new System.Windows.Forms.TextBox();
 			this.label3 = new System.Windows.Forms.Label();
 			this.tbPassword = new System.Windows.Forms.TextBox();
-			this.cbExternaLinks = new System.Windows.Forms.CheckBox();
+			this.cbExternalLinks = new System.Windows.Forms.CheckBox();
 			this.btnOK = new System.Windows.Forms.Button();
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.SuspendLayout();
@@ -128,12 +128,12 @@ namespace workingTitle
 			this.tbPassword.PasswordChar = '*';
 			this.tbPassword.Size = new System.Drawing.Size(232, 20);
 			this.tbPassword.TabIndex = 8;
-			// cbExternaLinks
-			this.cbExternaLinks.Location = new System.Drawing.Point(8, 208);
-			this.cbExternaLinks.Name = "cbExternaLinks";
-			this.cbExternaLinks.Size = new System.Drawing.Size(376, 20);
-			this.cbExternaLinks.TabIndex = 9;
-			this.cbExternaLinks.Text = "Open links in an external browser";
+			// cbExternalLinks
+			this.cbExternalLinks.Location = new System.Drawing.Point(8, 208);
+			this.cbExternalLinks.Name = "cbExternalLinks";
+			this.cbExternalLinks.Size = new System.Drawing.Size(376, 20);
+			this.cbExternalLinks.TabIndex = 9;
+			this.cbExternalLinks.Text = "Open links in an external browser";
 			// btnOK
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Location = new System.Drawing.Point(228, 240);
@@ -154,7 +154,7 @@ namespace workingTitle
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 				this.label1, this.cbContentInterval, this.checkDownload, this.tbDir, this.btnBrowse,
 				this.cbIEProxy, this.cbProxy, this.tbProxyServer, this.label2, this.tbUsername,
-				this.label3, this.tbPassword, this.cbExternaLinks, this.btnOK, this.btnCancel});
+				this.label3, this.tbPassword, this.cbExternalLinks, this.btnOK, this.btnCancel});
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;

@@ -52,7 +52,7 @@ namespace workingTitle
 
 	/// <summary>
 	/// The subscriptions tree. Its folders, their nesting, the titles and which feed sits in which
-	/// folder are kept in the Tree table (id, parentId, subId, title) and rebuilt by Populate2.
+	/// folder are kept in the Tree table (id, parentId, subId, title) and rebuilt by Populate.
 	/// </summary>
 	public class PersonalTreeView : TreeView
 	{
@@ -95,7 +95,7 @@ namespace workingTitle
 			get { return dbUtils.Database.GetTable("Tree"); }
 		}
 
-		public void Populate2(FolderTreeNode parent)
+		public void Populate(FolderTreeNode parent)
 		{
 			Query q = new Query(Table);
 			q.AddExpression("parentId", OpCode.Equals, (parent == null) ? 0 : parent.contentId);
@@ -107,7 +107,7 @@ namespace workingTitle
 				{
 					FolderTreeNode folder = new FolderTreeNode((string)rec.Values["title"], (int)rec.Values["id"]);
 					nodes.Add(folder);
-					Populate2(folder);
+					Populate(folder);
 				}
 				else
 				{
@@ -134,7 +134,7 @@ namespace workingTitle
 			return q.Run();
 		}
 
-		public FolderTreeNode createNewFolder2(FolderTreeNode parent)
+		public FolderTreeNode createNewFolder(FolderTreeNode parent)
 		{
 			int id = Table.GetIdentity();
 			FolderTreeNode node = new FolderTreeNode("New Folder", id);

@@ -258,7 +258,7 @@ namespace workingTitle
 			{
 				if(doc != null)
 				{
-					o=(IHTMLElement)doc.body;					
+					o=doc.body;					
 				}
 				// Navigation advances only while the UI thread handles messages, so without
 				// DoEvents the loop would never see the body appear.
@@ -299,7 +299,7 @@ namespace workingTitle
 			{
 				if(doc != null && doc != old)
 				{
-					o=(IHTMLElement)doc.body;					
+					o=doc.body;					
 				}
 				Application.DoEvents();
 				doc=(IHTMLDocument2)axWebBrowser1.Document;					
@@ -337,7 +337,7 @@ namespace workingTitle
 			{
 				if(doc != null)
 				{
-					o=(IHTMLElement)doc.body;					
+					o=doc.body;					
 				}
 				Application.DoEvents();
 				doc=(IHTMLDocument2)axWebBrowser1.Document;					
@@ -367,8 +367,7 @@ namespace workingTitle
 		/// </summary>
 		public void UpdateScrollBar(VScrollBar vsb)
 		{	
-			IHTMLDocument2 doc=null;		
-			doc=(IHTMLDocument2)axWebBrowser1.Document;				
+			IHTMLDocument2 doc=(IHTMLDocument2)axWebBrowser1.Document;				
 			IHTMLWindow2 w=(IHTMLWindow2)doc.frames;
 
 			if(vsb != null)
@@ -386,8 +385,7 @@ namespace workingTitle
 		/// </summary>
 		public void LoadHtml(string html,VScrollBar vsb)
 		{
-			IHTMLDocument2 doc=null;		
-			doc=(IHTMLDocument2)axWebBrowser1.Document;				
+			IHTMLDocument2 doc=(IHTMLDocument2)axWebBrowser1.Document;				
 			IHTMLWindow2 w=(IHTMLWindow2)doc.frames;
 			
  			// Replaces the body's content while keeping the document, so the handlers already
@@ -441,7 +439,7 @@ namespace workingTitle
 			{
 				if(doc != null && doc != old)
 				{
-					o=(IHTMLElement)doc.body;					
+					o=doc.body;					
 				}
 				Application.DoEvents();
 				doc=(IHTMLDocument2)axWebBrowser1.Document;					
@@ -569,10 +567,10 @@ namespace workingTitle
 		public int TranslateAccelerator(ref tagMSG lpmsg, ref Guid pguidCmdGroup, uint nCmdID )			 
 		{
 			Console.WriteLine("TranslateAccelerator");
-			// The F5 key (0x0074) is rewritten to R (82) before the browser sees it.
-			if(lpmsg.wParam == (IntPtr)0x0074)
+			// The F5 key is rewritten to R before the browser sees it.
+			if(lpmsg.wParam == (IntPtr)Keys.F5)
 			{
-				lpmsg.wParam = (IntPtr)82;
+				lpmsg.wParam = (IntPtr)Keys.R;
 			}
 
 			return 1;

@@ -16,7 +16,7 @@ using static Tests.ProgramTests;
 
 namespace Tests
 {
-	// Jobs 1 (later runs), 2, 3, 5, 6 and 17 to 21 through the main form, then the rules of the tree, dedupe and OPML.
+	// Later starts, the launcher, the wizard, folders, properties, refresh, import, export, options, enclosures and the tray through the main form, then the rules of the tree, dedupe and OPML.
 	public class DataTests
 	{
 		static FeedServer Server()
@@ -288,7 +288,7 @@ namespace Tests
 					Options(app, o =>
 					{
 						o.cbContentInterval.SelectedIndex = 1;
-						o.cbProxy.Checked = o.checkDownload.Checked = o.cbExternaLinks.Checked = true;
+						o.cbProxy.Checked = o.checkDownload.Checked = o.cbExternalLinks.Checked = true;
 						o.tbProxyServer.Text = "http://127.0.0.1:3128";
 						o.tbUsername.Text = "user";
 						o.tbPassword.Text = "pass";
@@ -447,24 +447,24 @@ namespace Tests
 			Helpers.NewDatabase();
 			rssSubscriptions subs = new rssSubscriptions();
 			PersonalTreeView tree = new PersonalTreeView();
-			FolderTreeNode a = tree.createNewFolder2(null), b = tree.createNewFolder2(a);
-			tree.createNewFolder2(null);
+			FolderTreeNode a = tree.createNewFolder(null), b = tree.createNewFolder(a);
+			tree.createNewFolder(null);
 			tree.UpdateTitle("A", a);
 			RSSFile rss = new RSSFile();
 			rss.channel.title = "Feed";
-			tree.addRssSubscription(subs.Add(rss, "http://feed.example/"), tree.createNewFolder2(b));
-			tree.createNewFolder2(a);
+			tree.addRssSubscription(subs.Add(rss, "http://feed.example/"), tree.createNewFolder(b));
+			tree.createNewFolder(a);
 			Assert.Equal("A, A/New Folder, A/New Folder/New Folder, A/New Folder/New Folder/Feed, A/New Folder, New Folder", Shape());
 			tree.deleteFolder(b, subs);
 			Assert.Equal("A, A/New Folder, New Folder", Shape());
 			Assert.Empty(Records("Subscriptions"));
 		}
 
-		// The tree as Populate2 rebuilds it from the Tree table.
+		// The tree as Populate rebuilds it from the Tree table.
 		static string Shape()
 		{
 			PersonalTreeView tree = new PersonalTreeView();
-			tree.Populate2(null);
+			tree.Populate(null);
 			return string.Join(", ", Flat(tree.Nodes));
 		}
 

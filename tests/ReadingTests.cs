@@ -9,7 +9,7 @@ using Record = workingTitle.Record;
 
 namespace Tests
 {
-	// Jobs 9-14, 16 and 23 (reading items, views, font size, item actions, links and tabs, help pages, the tree), then the unread counts they rest on.
+	// Reading items, views, font size, item actions, links and tabs, help pages and the tree, then the unread counts they rest on.
 	public class ReadingTests
 	{
 		// Serves a feed whose links, guids and comments are pages of the server, titled by their path.

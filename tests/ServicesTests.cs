@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Jobs 4, 15, 22, 24 and 28 against the service stand-in (stubs/services), which each test starts on a free port with a
+	// The weblog search, the search box, the update check, subscription sync and the SOAP search against the service stand-in (stubs/services), which each test starts on a free port with a
 	// folder of its own; the program's requests reach it as their proxy, as the program's proxy setting makes them.
 	public class ServicesTests : IDisposable
 	{
